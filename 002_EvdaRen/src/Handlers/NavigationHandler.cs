@@ -1,0 +1,127 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using EvdaRen.Managers;
+using EvdaRen.ViewModels;
+using Xamarin.Forms;
+
+namespace EvdaRen.Handlers
+{
+    internal static class NavigationHandler
+    {
+        //класс по которому навигируем
+        private static ViewsManagerViewModel ViewsManager => CacheManager.Views;
+
+        public static ContentView GetCurrentView()
+        {
+            return ViewsManager.CurrentView;
+        }
+
+        /// <summary>
+        /// This replaces the whole main page, so earlier page and modal stacks are dropped.
+        /// </summary>
+        public static void NavigateToPage(Page page)
+        {
+            Device.BeginInvokeOnMainThread(()=>{
+                NavigationPage.SetHasNavigationBar(page, false);
+                NavigationPage.SetHasBackButton(page, false);
+                Application.Current.MainPage = new NavigationPage(page);
+            });
+        }
+
+        /// <summary>
+        /// async void: callers cannot await it or catch its exceptions. The state reset, the
+        /// command and Loading run on a background thread before the view is built.
+        /// </summary>
+        public static async void NavigateToView(Type type, bool shouldBeLoading = true, bool isRoot = false, ICommand execute = null, object commandParameter = null, params object[] args)
+        {
+            await Task.Run(()=> {
+                ChangeCurrentViewState(States.Normal);
+
+                execute?.Execute(commandParameter);
+
+                if (shouldBeLoading)
+                {
+                    ChangeCurrentViewState(States.Loading);
+                }
+            });
+
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                // Views are UI objects, so they are built and pushed on the main thread.
+                // FindOrCreate always gives a fresh instance.
+                var _needView = InstanceManager.Instance.FindOrCreate(type, args);
+
+                // isRoot selects the root push command instead of the ordinary stack push.
+                if(isRoot)
+                    ViewsManager.PushRootViewToStackCommand?.Execute(_needView);
+                else
+                    ViewsManager.PushViewToStackCommand?.Execute(_needView);
+            });
+        }
+
+        /// <summary>
+        /// Shown modally in its own NavigationPage, so GetBack pops it.
+        /// </summary>
+        public static void PushToPage(Page page, bool hasBackButton = false)
+        {
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                NavigationPage.SetHasNavigationBar(page, false);
+                NavigationPage.SetHasBackButton(page, hasBackButton);
+                await (Application.Current.MainPage)?.Navigation?.PushModalAsync(new NavigationPage(page));
+            });
+        }
+
+        public static void GetBack()
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                (Application.Current.MainPage)?.Navigation?.PopModalAsync();
+            });
+        }
+
+        public static void NavigateToPreviousPage()
+        {
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                await (Application.Current.MainPage)?.Navigation?.PopAsync();
+            });
+        }
+
+        /// <summary>
+        /// Loading is set around the back command so the view shows a loading state during the
+        /// swap.
+        /// </summary>
+        public static void NavigateToPreviousView()
+        {
+            ChangeCurrentViewState(States.Loading);
+            ViewsManager.GetBackCommand?.Execute(null);
+            ChangeCurrentViewState(States.Normal);
+        }
+
+        public static async void ChangeCurrentViewState(States state, string error = null)
+        {
+            // Returns early when the state is unchanged, so no SetState call is made.
+            if (ViewsManager.CurrentState == state) return;
+            await Task.Run(()=> {
+                if(error != null)
+                    ViewsManager.SetState(state, error);
+
+                ViewsManager.SetState(state, null);
+            });
+        }
+
+        #region SideBar
+        /// <summary>
+        /// The flag is passed to OpenSideBarCommand as its parameter.
+        /// </summary>
+        public static async void OpenSideBar(bool open = true)
+        {
+            await Task.Run(() => {
+                ViewsManager.OpenSideBarCommand?.Execute(open);
+            });
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,87 @@
+using EvdaRen.Handlers;
+using EvdaRen.Managers;
+using EvdaRen.Models;
+using EvdaRen.Resources;
+using EvdaRen.Settings;
+using Newtonsoft.Json;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace EvdaRen.ViewModels
+{
+    class EditUserInformationViewModel : System.ComponentModel.INotifyPropertyChanged
+    {
+        string address = "";
+        public string Address
+        {
+            get
+            {
+                return address;
+            }
+            set
+            {
+                address = value;
+                OnPropertyChanged("");
+            }
+        }
+        string documentNumber = "";
+        public string DocumentNumber
+        {
+            get
+            {
+                return documentNumber;
+            }
+            set
+            {
+                documentNumber = value;
+                OnPropertyChanged("");
+            }
+        }
+
+        public ICommand SaveUserDataCommand { get => new Command(SaveUserData); }
+
+        private async void SaveUserData()
+        {
+            // The request is sent unless the address is empty and the document number equals the
+            // noInfo text. The grouping of the parentheses means most inputs pass, including the
+            // noInfo placeholders.
+            if((!string.IsNullOrEmpty(Address) || (!string.IsNullOrEmpty(DocumentNumber) && (Address != AppResources.noInfo)) || DocumentNumber != AppResources.noInfo))
+            await Task.Run(async () => 
+            {
+                try
+                {
+                    // The first argument is sent as an empty string on every update.
+                    UserUpdateInfoRequestModel model = new UserUpdateInfoRequestModel("", DocumentNumber, Address);
+
+                    string request = JsonConvert.SerializeObject(model);
+                    string response = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.PutMethodUrls.UPDATE_USER_INFO, System.Net.Http.HttpMethod.Put, request);
+
+                    HTTPResponseObjectModel result = JsonConvert.DeserializeObject<HTTPResponseObjectModel>(response);
+                    // A nonzero status shows no message and keeps the page open. Only exceptions
+                    // reach the error state.
+                    if (result.status == 0)
+                    {
+                        DependencyService.Get<IToast>().ShowToast(AppResources.updateUserInfo);
+                        // User data is refreshed from the server so cached profile fields match
+                        // the update.
+                        CacheManager.UserData.GetUserDataCommand?.Execute(null);
+                        NavigationHandler.GetBack();
+                    }
+                }
+                catch
+                {
+                    NavigationHandler.ChangeCurrentViewState(States.Error, AppResources.errorUnableToSaveUserData);
+                }
+            });
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string propertyName = "")
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+        }
+    }
+}
