@@ -14,7 +14,7 @@ using Microsoft.AppCenter.Crashes;
 
 namespace EvdaRen
 {
-	public partial class App : Application
+	public partial class App : Xamarin.Forms.Application
 	{
 		public App()
 		{

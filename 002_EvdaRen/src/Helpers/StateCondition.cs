@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 
-namespace EvdaRen.Helpers
+namespace EvdaRen.Handlers
 {
     /// <summary>
     /// Класс для прослушивания событий при смене состояний

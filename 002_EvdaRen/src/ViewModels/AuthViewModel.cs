@@ -54,7 +54,7 @@ namespace EvdaRen.ViewModels {
         }
 
         private void StartRegistration() {
-            NavigationHandler.PushToPage(new RegisterPage(), isModal: true);
+            NavigationHandler.PushToPage(new RegisterPage());
         }
 
         private async void Register()

@@ -501,8 +501,8 @@ namespace EvdaRen.ViewModels
             {
                 try
                 {
-                    string lineData = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.GetMethodUrls.GET_LINE_EVENTS_COUNT_URL, System.Net.Http.HttpMethod.Get);
-                    string liveData = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.GetMethodUrls.GET_LIVE_EVENTS_COUNT_URL, System.Net.Http.HttpMethod.Get);
+                    string lineData = await Handlers.ApiHandler.Instance.SendAsync(string.Format(WebSettings.GetMethodUrls.GET_LINE_EVENTS_COUNT_URL, Application.Current.Properties["Language"]), System.Net.Http.HttpMethod.Get);
+                    string liveData = await Handlers.ApiHandler.Instance.SendAsync(string.Format(WebSettings.GetMethodUrls.GET_LIVE_EVENTS_COUNT_URL, Application.Current.Properties["Language"]), System.Net.Http.HttpMethod.Get);
 
                     EventCounter lineCounterData = JsonConvert.DeserializeObject<EventCounter>(lineData);
                     EventCounter liveCounterData = JsonConvert.DeserializeObject<EventCounter>(liveData);

@@ -1,10 +1,6 @@
 using EvdaRen.Models;
-using EvdaRen.Models.BetSlip;
-using EvdaRen.Widgets;
 using EvdaRen.Handlers;
 using EvdaRen.Views;
-using EvdaRen.DataAccess.Service;
-using EvdaRen.DataAccess.Implementation;
 using System.Windows.Input;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
@@ -12,17 +8,12 @@ using Newtonsoft.Json;
 using System.Linq;
 using System.Net.Http;
 using EvdaRen.Resources;
-using EvdaRen.DataAccess.Implementation.Diagnostics;
 using System.Threading.Tasks;
 using System;
 using EvdaRen.Managers;
-using EvdaRen.Interfaces;
 using EvdaRen.Settings;
-using FFImageLoading;
-using Plugin.Connectivity;
 using static EvdaRen.Models.FullEventItemModel;
 using static EvdaRen.Models.LiveDataModel;
-using EvdaRen.Widgets.Live;
 
 namespace EvdaRen.ViewModels
 {

@@ -56,6 +56,7 @@ namespace EvdaRen.ViewModels {
                 // Navigation Drawer items Group2
                 NavigationGroup infoGroup = new NavigationGroup(new List<NavigationItem>() {
                     new NavigationItem() { Name = AppResources.updateApp, Command = new Command(UpdateApp), Color = Color.FromRgb(255, 238, 0), ResourceString = "resource://EvdaRen.Assets.SideMenu.update.svg"},
+                    new NavigationItem() { Name = AppResources.rules,     Command = new Command(RulesPage), Color = Color.FromRgb(255, 238, 0), ResourceString = "resource://EvdaRen.Assets.SideMenu.rules.svg"},
                     new NavigationItem() {Name = AppResources.support,    Command = new Command(OpenJivo), Color = Color.FromRgb(255, 238, 0), ResourceString = "resource://EvdaRen.Assets.SideMenu.support.svg",
                         IsVisible = DependencyService.Get<IAppInfo>().GetPlatform() != "iOS"
                     },
@@ -86,10 +87,13 @@ namespace EvdaRen.ViewModels {
         // Bottom Navigation Bar items
         public Dictionary<int, ICommand> MainButtonCommands => new Dictionary<int, ICommand>() {
             { 0, new Command(SlotsHome) },
+            { 1, new Command(LiveHome) },
+            { 2, new Command(LineHome) },
+            { 3, new Command(CartHome) },
         };
 
         /// <summary>
-        /// Runs the command stored for the current NavMainItemIndex. Only index 0 has an entry.
+        /// Runs the command stored for the current NavMainItemIndex.
         /// </summary>
         public ICommand NavigateMainButtonsCommand => new Command(NavigateMainButtons);
 
@@ -128,9 +132,8 @@ namespace EvdaRen.ViewModels {
         }
 
         private void NavigateMainButtons() {
-            // The dictionary indexer throws KeyNotFoundException for any index with no entry, for
-            // example 1 or 3 set by LiveHome or CartHome. The null check only covers a stored
-            // null.
+            // The dictionary indexer throws KeyNotFoundException for any index with no entry. The
+            // null check only covers a stored null.
             MainButtonCommands[NavMainItemIndex]?.Execute(null);
         }
 
@@ -211,7 +214,6 @@ namespace EvdaRen.ViewModels {
                 NavigationHandler.NavigateToView(typeof(SlotsView), false, true);
         }
         private void CartHome() {
-            // Index 3 has no entry in MainButtonCommands.
             NavMainItemIndex = 3;
 
             if (NavigationHandler.GetCurrentView().GetType() != typeof(BetslipView))

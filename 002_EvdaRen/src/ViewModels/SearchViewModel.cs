@@ -1,6 +1,5 @@
 using EvdaRen.Handlers;
 using EvdaRen.Models;
-using EvdaRen.Services;
 using EvdaRen.Settings;
 using EvdaRen.Views;
 using Newtonsoft.Json;

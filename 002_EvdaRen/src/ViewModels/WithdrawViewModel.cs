@@ -1,6 +1,5 @@
 using EvdaRen.Handlers;
 using EvdaRen.Helpers;
-using EvdaRen.MessagingCenterHandler;
 using EvdaRen.Models;
 using EvdaRen.Resources;
 using EvdaRen.Settings;

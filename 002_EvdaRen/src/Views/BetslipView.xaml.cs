@@ -1,5 +1,5 @@
 using EvdaRen.Managers;
-using EvdaRen.Models.CartModel;
+using static EvdaRen.Models.CartModel;
 using EvdaRen.ViewModels;
 using System;
 using Xamarin.Forms;

@@ -1,10 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using EvdaRen.ElementExt;
 using EvdaRen.Helpers;
-using EvdaRen.Resx;
-using EvdaRen.Services;
-using EvdaRen.Themes;
 using EvdaRen.ViewModels;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;

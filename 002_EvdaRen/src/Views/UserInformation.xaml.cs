@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using EvdaRen.Helpers;
 using EvdaRen.ViewModels;
-using EvdaRen.Constants;
 
 namespace EvdaRen.Views
 {

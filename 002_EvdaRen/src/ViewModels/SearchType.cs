@@ -1,0 +1,11 @@
+namespace EvdaRen.ViewModels
+{
+    /// <summary>
+    /// Which events a search looks in.
+    /// </summary>
+    public enum SearchType
+    {
+        Line,
+        Live
+    }
+}
