@@ -2,7 +2,7 @@ using Android.App;
 using Android.Widget;
 using EvdaRen.Droid;
 
-[assembly: Xamarin.Forms.Dependency(typeof(Toast))]
+[assembly: Xamarin.Forms.Dependency(typeof(EvdaRen.Droid.Toast))]
 namespace EvdaRen.Droid
 {
 

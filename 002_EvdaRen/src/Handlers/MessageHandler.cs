@@ -41,9 +41,9 @@ namespace EvdaRen.Handlers
 
         public static void DisplayToast(string info)
         {
-            // This needs an IToast registered on each platform. It runs on the calling thread with
-            // no dispatch.
-            DependencyService.Get<IToast>().ShowToast(info);
+            // This needs an IToast registered on each platform. A toast is shown from the main
+            // thread, as Android requires.
+            Device.BeginInvokeOnMainThread(() => DependencyService.Get<IToast>().ShowToast(info));
         }
     }
 }

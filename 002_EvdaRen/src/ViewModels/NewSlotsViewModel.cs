@@ -93,11 +93,14 @@ namespace EvdaRen.ViewModels {
                     NewSlotsGameModel gameModel = result.SelectToken("result").ToObject<NewSlotsGameModel>();
                     // Distinct section ids are appended to the existing list. A second load would
                     // append them again, giving duplicate groups.
+                    // The bound lists change on the main thread, where the picker and grid read them.
+                    await Device.InvokeOnMainThreadAsync(() => {
                     Groups = Groups.Concat(gameModel.Games.Select(x => x.SectionId).Distinct()).ToList();
                     Games = gameModel.Games.ToList();
                     // Setting the group to 0 applies the "all" filter, so ShownGames is filled
                     // after the load.
                     SelectedGroup = 0;
+                    });
 
                     NavigationHandler.ChangeCurrentViewState(States.Normal);
                 }
