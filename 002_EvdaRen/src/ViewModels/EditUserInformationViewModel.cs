@@ -63,7 +63,7 @@ namespace EvdaRen.ViewModels
                     // reach the error state.
                     if (result.status == 0)
                     {
-                        DependencyService.Get<IToast>().ShowToast(AppResources.updateUserInfo);
+                        MessageHandler.DisplayToast(AppResources.updateUserInfo);
                         // User data is refreshed from the server so cached profile fields match
                         // the update.
                         CacheManager.UserData.GetUserDataCommand?.Execute(null);

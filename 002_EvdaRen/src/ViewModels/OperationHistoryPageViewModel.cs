@@ -22,12 +22,12 @@ namespace EvdaRen.ViewModels {
         #endregion
 
         // Empty flags
-        private bool endDateFirstSet = true;
+        private bool endDateFirstSet = false;
         /// <summary>
-        /// The first assignment of each date comes from the picker binding and does not trigger a
-        /// refresh. Every later change refetches the list.
+        /// The picker bindings never assign the dates when the view is built, so every assignment
+        /// is the user's pick and refetches the list.
         /// </summary>
-        private bool beginDateFirstSet = true;
+        private bool beginDateFirstSet = false;
 
         /// <summary>
         /// The current date is taken as UTC plus one hour.

@@ -242,7 +242,10 @@ namespace Android.StandIn
             app.ModalPopped += (s, e) => RequestRender();
             app.PropertyChanged += (s, e) =>
             {
-                if (e.PropertyName == nameof(Application.MainPage)) EnablePlatform(app.MainPage);
+                if (e.PropertyName != nameof(Application.MainPage) || app.MainPage == null) return;
+                // As Android's platform does on a new main page: the modal pages are dropped.
+                foreach (var modal in app.MainPage.Navigation.ModalStack.ToList()) app.MainPage.Navigation.PopModalAsync(false);
+                EnablePlatform(app.MainPage);
             };
             EnablePlatform(app);
 
