@@ -100,16 +100,15 @@ namespace EvdaRen.Handlers
             ChangeCurrentViewState(States.Normal);
         }
 
-        public static async void ChangeCurrentViewState(States state, string error = null)
+        public static void ChangeCurrentViewState(States state, string error = null)
         {
-            // Returns early when the state is unchanged, so no SetState call is made.
+            // Returns early when the state is unchanged, so no SetState call is made. The state is
+            // set at once, so back-to-back calls (Loading, then Normal) apply in order.
             if (ViewsManager.CurrentState == state) return;
-            await Task.Run(()=> {
-                if(error != null)
-                    ViewsManager.SetState(state, error);
+            if(error != null)
+                ViewsManager.SetState(state, error);
 
-                ViewsManager.SetState(state, null);
-            });
+            ViewsManager.SetState(state, null);
         }
 
         #region SideBar
