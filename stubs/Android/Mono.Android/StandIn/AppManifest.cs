@@ -65,7 +65,7 @@ namespace Android.StandIn
             return new PackageInfo
             {
                 PackageName = _manifest.Package,
-                VersionName = _manifest.VersionName,
+                VersionName = PhoneSettings.VersionName ?? _manifest.VersionName,
                 LongVersionCode = _manifest.VersionCode,
             };
         }
@@ -93,6 +93,17 @@ namespace Android.StandIn
             {
                 var locale = Environment.GetEnvironmentVariable("EVDAREN_PHONE_LOCALE");
                 return string.IsNullOrEmpty(locale) ? "fr_FR" : locale;
+            }
+        }
+
+        /// <summary>An older build installed on the phone: EVDAREN_PHONE_VERSION_NAME (e.g. "0.9") is the
+        /// versionName the package manager reports instead of the manifest's; unset, the manifest's.</summary>
+        public static string VersionName
+        {
+            get
+            {
+                var version = Environment.GetEnvironmentVariable("EVDAREN_PHONE_VERSION_NAME");
+                return string.IsNullOrEmpty(version) ? null : version;
             }
         }
     }
