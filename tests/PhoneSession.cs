@@ -22,7 +22,9 @@ namespace EvdaRen.Tests
 
         public string DataDir { get; }
 
-        public PhoneSession(string dataDir = null)
+        /// <param name="environment">Extra settings of the phone (stubs/Android/README.md), e.g.
+        /// EVDAREN_PHONE_VERSION_NAME.</param>
+        public PhoneSession(string dataDir = null, System.Collections.Generic.IDictionary<string, string> environment = null)
         {
             DataDir = dataDir ?? Directory.CreateTempSubdirectory("evdaren-phone").FullName;
             var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
@@ -35,6 +37,8 @@ namespace EvdaRen.Tests
                 StandardOutputEncoding = Encoding.UTF8
             };
             start.Environment["EVDAREN_PHONE_DIR"] = DataDir;
+            foreach (var setting in environment ?? new System.Collections.Generic.Dictionary<string, string>())
+                start.Environment[setting.Key] = setting.Value;
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => Read(e.Data);
             process.BeginOutputReadLine();
