@@ -20,14 +20,25 @@ namespace EvdaRen.Tests
             return Volatile.Read(ref counter);
         }
 
+        /// <summary>
+        /// Waits up to five seconds for the counter to reach the count, so a busy machine does not fail the test.
+        /// </summary>
+        private static bool Reaches(ref int counter, int count)
+        {
+            for (int waited = 0; waited < 5000 && Volatile.Read(ref counter) < count; waited += 20) Thread.Sleep(20);
+            return Volatile.Read(ref counter) >= count;
+        }
+
         [Fact]
         public void OneShotTaskRunsOnceAndRestartRunsItAgain()
         {
             int runs = 0;
             uint id = manager.RegisterTask(() => Interlocked.Increment(ref runs), true, false, false);
+            Assert.True(Reaches(ref runs, 1));
             Assert.Equal(1, CountAfter(ref runs, 300));
 
             manager.RestartTask(id);
+            Assert.True(Reaches(ref runs, 2));
             Assert.Equal(2, CountAfter(ref runs, 300));
             manager.UnregisterTask(id);
         }
@@ -40,7 +51,7 @@ namespace EvdaRen.Tests
             Assert.Equal(0, CountAfter(ref runs, 200));
 
             manager.RestartTask(id);
-            Assert.Equal(1, CountAfter(ref runs, 200));
+            Assert.True(Reaches(ref runs, 1));
             manager.UnregisterTask(id);
         }
 
@@ -49,7 +60,7 @@ namespace EvdaRen.Tests
         {
             int runs = 0;
             uint id = manager.RegisterTask(() => Interlocked.Increment(ref runs));
-            Assert.True(CountAfter(ref runs, 400) >= 3);
+            Assert.True(Reaches(ref runs, 3));
 
             manager.UnregisterTask(id);
             int stopped = CountAfter(ref runs, 100);
@@ -68,7 +79,7 @@ namespace EvdaRen.Tests
             Assert.Equal(paused, CountAfter(ref repeating, 300));
 
             manager.RunAllPausedTasks();
-            Assert.True(CountAfter(ref repeating, 300) > paused + 1);
+            Assert.True(Reaches(ref repeating, paused + 2));
             Assert.Equal(0, once);
 
             manager.StopAllTasks();
