@@ -74,7 +74,8 @@ namespace EvdaRen.Tests
                 var text = inOutput ? Output : Screen;
                 if (shown(text)) return text;
             }
-            Assert.Fail($"Not shown: {what}\n{Screen}");
+            var events = Output.Split('\n').Where(l => !l.StartsWith(" ") && !l.StartsWith("[") && !l.StartsWith("=") && !l.StartsWith("Label") && !l.StartsWith("Image"));
+            Assert.Fail($"Not shown: {what}\n{Screen}\n{string.Join("\n", events.TakeLast(15))}");
             return null;
         }
 
