@@ -18,11 +18,11 @@ namespace EvdaRen.ViewModels
 {
     internal class BetsHistoryViewModel : INotifyPropertyChanged, IRefreshable
     {
-        //The first set of each value does not send a request
+        //The first set of each date does not send a request; the page picker sets no page before the user picks one
         //Every later set sends the request automatically
         bool endDateFirstSet = true;
         bool beginDateFirstSet = true;
-        bool pagesFirstSet = true;
+        bool pagesFirstSet = false;
         bool pagesFirstAddition = true;
 
         public bool IsBusy

@@ -87,7 +87,7 @@ namespace EvdaRen.ViewModels
                         CurrentItem.ID = currentExtGames.Value.ID.Value;
                     else
                         CurrentItem.ID = CurrentMatch.ID;
-                    RefreshCollectionTaskID = TaskManager.Instance.RegisterTask(FullEventItemLoad);
+                    TaskManager.Instance.RestartTask(RefreshCollectionTaskID);
                     OnPropertyChanged("");
                 }
             }

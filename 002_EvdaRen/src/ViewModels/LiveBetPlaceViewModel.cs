@@ -39,7 +39,7 @@ namespace EvdaRen.ViewModels
         uint KeepRefreshingCollectionTaskID { get; set; }
         uint RefreshCollectionTaskID { get; set; }
 
-        ObservableCollection<CoefficientGroup> expandedCoefs;
+        ObservableCollection<CoefficientGroup> expandedCoefs = new ObservableCollection<CoefficientGroup>();
         public ObservableCollection<CoefficientGroup> ExpandedCoefs
         {
             get { return expandedCoefs; }
@@ -227,7 +227,7 @@ namespace EvdaRen.ViewModels
                 // Builds one empty group per entry in Coefs, with the same keys in the same order.
                 // ShowOrHideGroup and the refresh loop depend on the indexes in the two
                 // collections matching.
-                ExpandedCoefs = new ObservableCollection<CoefficientGroup>(Coefs.Select(i => i = new CoefficientGroup(i.Key, new ObservableCollection<FullEventItemModel.Coefficient>())));
+                ExpandedCoefs = new ObservableCollection<CoefficientGroup>(Coefs.Select(i => i = new CoefficientGroup(i.Key, new ObservableCollection<FullEventItemModel.Coefficient>(), false)));
 
                 // Opens the first market. Each full refresh rebuilds ExpandedCoefs, so every other
                 // group comes back collapsed.

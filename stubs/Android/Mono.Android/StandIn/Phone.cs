@@ -309,6 +309,7 @@ namespace Android.StandIn
                 _shown = shot;
                 Print(shot.Text);
             }
+            else _shown = shot; // same text, but taps go to the elements shown now
         }
 
         /// <summary>Like the Android flyout renderer: the back key closes an open drawer.</summary>
