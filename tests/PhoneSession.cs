@@ -63,9 +63,9 @@ namespace EvdaRen.Tests
         /// </summary>
         public string WaitFor(params string[] texts) => WaitUntil(s => texts.All(s.Contains), string.Join(", ", texts));
 
-        public string WaitUntil(Func<string, bool> shown, string what, bool inOutput = false)
+        public string WaitUntil(Func<string, bool> shown, string what, bool inOutput = false, int seconds = 40)
         {
-            for (var timer = Stopwatch.StartNew(); timer.Elapsed < TimeSpan.FromSeconds(40); Thread.Sleep(100))
+            for (var timer = Stopwatch.StartNew(); timer.Elapsed < TimeSpan.FromSeconds(seconds); Thread.Sleep(100))
             {
                 var text = inOutput ? Output : Screen;
                 if (shown(text)) return text;

@@ -369,8 +369,8 @@ namespace EvdaRen.ViewModels
             try
             {
                 // This replaces the collection instance, so the CurrentPage setter locks on a new
-                // object from here on.
-                PagesList = new ObservableCollection<short>();
+                // object from here on. It is filled first: the picker reads it on the main thread.
+                var pagesList = new ObservableCollection<short>();
                 // pages and showOnPage are both shorts, so this is integer division and num is
                 // always whole. For example, 25 / 10 gives 2, so the else branch is not reached.
                 double num = pages / showOnPage;
@@ -383,8 +383,9 @@ namespace EvdaRen.ViewModels
                 // count of 2 gives pages 1, 2 and 3.
                 for (short i = 0; i <= count; i++)
                 {
-                    PagesList.Add((short)(i + 1));
+                    pagesList.Add((short)(i + 1));
                 }
+                PagesList = pagesList;
             }
             catch
             {

@@ -152,7 +152,8 @@ namespace EvdaRen.ViewModels
                 CurrentItem = new FullEventItemModel() { ID = CurrentMatch.ID };
                 try
                 {
-                    KeepRefreshingCollectionTaskID = TaskManager.Instance.RegisterTask(KeepRefreshingCollection, true, true, true);
+                    // Started once this view is shown, as the poll stops itself while another view is current.
+                    Device.BeginInvokeOnMainThread(() => KeepRefreshingCollectionTaskID = TaskManager.Instance.RegisterTask(KeepRefreshingCollection, true, true, true));
                 }
                 catch (Exception)
                 {
