@@ -39,7 +39,7 @@ namespace EvdaRen.ViewModels
         uint KeepRefreshingCollectionTaskID { get; set; }
         uint RefreshCollectionTaskID { get; set; }
 
-        ObservableCollection<CoefficientGroup> expandedCoefs;
+        ObservableCollection<CoefficientGroup> expandedCoefs = new ObservableCollection<CoefficientGroup>();
         public ObservableCollection<CoefficientGroup> ExpandedCoefs
         {
             get { return expandedCoefs; }
@@ -152,7 +152,8 @@ namespace EvdaRen.ViewModels
                 CurrentItem = new FullEventItemModel() { ID = CurrentMatch.ID };
                 try
                 {
-                    KeepRefreshingCollectionTaskID = TaskManager.Instance.RegisterTask(KeepRefreshingCollection, true, true, true);
+                    // Started once this view is shown, as the poll stops itself while another view is current.
+                    Device.BeginInvokeOnMainThread(() => KeepRefreshingCollectionTaskID = TaskManager.Instance.RegisterTask(KeepRefreshingCollection, true, true, true));
                 }
                 catch (Exception)
                 {
@@ -227,7 +228,7 @@ namespace EvdaRen.ViewModels
                 // Builds one empty group per entry in Coefs, with the same keys in the same order.
                 // ShowOrHideGroup and the refresh loop depend on the indexes in the two
                 // collections matching.
-                ExpandedCoefs = new ObservableCollection<CoefficientGroup>(Coefs.Select(i => i = new CoefficientGroup(i.Key, new ObservableCollection<FullEventItemModel.Coefficient>())));
+                ExpandedCoefs = new ObservableCollection<CoefficientGroup>(Coefs.Select(i => i = new CoefficientGroup(i.Key, new ObservableCollection<FullEventItemModel.Coefficient>(), false)));
 
                 // Opens the first market. Each full refresh rebuilds ExpandedCoefs, so every other
                 // group comes back collapsed.
