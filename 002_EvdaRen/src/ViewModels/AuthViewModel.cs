@@ -110,8 +110,11 @@ namespace EvdaRen.ViewModels {
 
                     if(response.status == 0) {
                         ApiHandler.Instance.SetCookies(WebSettings.PostMethodUrls.LOGIN_URL);
+                        // The main page is built on the main thread, where its bindings are applied.
+                        Device.BeginInvokeOnMainThread(() => {
                         NavigationHandler.NavigateToPage(CacheManager.MainPage);
                         CacheManager.MainPage.RefreshData();
+                        });
                     } else {
                         MessageHandler.DisplayErrorDescOnly(response.error_message);
                     }
