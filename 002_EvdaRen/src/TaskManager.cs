@@ -25,7 +25,6 @@ namespace EvdaRen
         {
             public Action Action;
             public bool IsRepeating;
-            public bool IsLive;
             public bool IsPaused;
             public CancellationTokenSource Cancellation;
         }
@@ -47,13 +46,13 @@ namespace EvdaRen
         /// </summary>
         /// <param name="runNow">Start now; otherwise RestartTask starts it.</param>
         /// <param name="isRepeating">Run again every Period until stopped; otherwise run once.</param>
-        /// <param name="isLive">The task belongs to a live view.</param>
+        /// <param name="isLive">The task belongs to a live view; it runs like any other.</param>
         /// <returns>The ID of the task.</returns>
         public uint RegisterTask(Action action, bool runNow = true, bool isRepeating = true, bool isLive = false)
         {
             lock (_lock)
             {
-                var task = new ManagedTask { Action = action, IsRepeating = isRepeating, IsLive = isLive };
+                var task = new ManagedTask { Action = action, IsRepeating = isRepeating };
                 _tasks[++_lastID] = task;
                 if (runNow) Start(task);
                 return _lastID;
