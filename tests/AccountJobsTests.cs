@@ -10,7 +10,8 @@ namespace EvdaRen.Tests
         [Fact]
         public void RegisterThenProfileBalanceAndEditingTheProfile()
         {
-            // J2: sign up from LoginPage; a 7-digit phone is refused, 8 digits register and sign in.
+            // J2: sign up from LoginPage; a 7-digit phone is refused, then a confirmation that differs
+            // from the password; 8 digits and the same password register and sign in.
             using var phone = new PhoneSession();
             phone.WaitFor("=== LoginPage ===");
             phone.Tap("Button \"S'inscrire\"");
@@ -18,12 +19,16 @@ namespace EvdaRen.Tests
             var user = "3" + Random.Shared.Next(1000000, 9999999);
             phone.Type("placeholder \"Numéro de téléphone\"", user.Substring(0, 7));
             phone.Type("placeholder \"Mot de passe\"", Jobs.Password);
-            phone.Type("Confirmer le mot de passe", Jobs.Password);
+            phone.Type("Confirmer le mot de passe", "secret43");
             phone.Type("Nom complet", "Marie Lafleur");
             phone.Tap("Créer mon compte");
             phone.WaitFor("Alert: Erreur / Le numéro de téléphone doit comporter 8 chiffres.");
             phone.Send("ok");
             phone.Type("placeholder \"Numéro de téléphone\"", user);
+            phone.Tap("Créer mon compte");
+            phone.WaitFor("Alert: Erreur / Les mots de passe ne correspondent pas.");
+            phone.Send("ok");
+            phone.Type("Confirmer le mot de passe", Jobs.Password);
             phone.Tap("Créer mon compte");
             phone.WaitFor("=== MainPage ===", "Label \"1500 HTG\"");
 
@@ -50,6 +55,21 @@ namespace EvdaRen.Tests
             phone.Tap("Button \"Annuler\"");
             var screen = phone.WaitFor("=== MainPage ===", "TextCell \"Numéro de pièce d'identité\" \"HT-4471\"");
             Assert.DoesNotContain("XX-0000", screen);
+        }
+
+        [Fact]
+        public void ProfileOfASessionTheSiteEndedStopsLoading()
+        {
+            // J6: a stored sign-in whose session the site has ended; the profile fails to load on
+            // the next start and the header stops its spinner.
+            string dataDir;
+            using (var phone = Jobs.SignedIn())
+            {
+                dataDir = phone.DataDir;
+                Jobs.EndSession(phone);
+            }
+            using (var phone = new PhoneSession(dataDir))
+                phone.WaitFor("=== MainPage ===", "wallet.svg\" | Label \"0 HTG\"");
         }
 
         [Fact]
@@ -104,6 +124,11 @@ namespace EvdaRen.Tests
             phone.WaitFor("Alert: Erreur / Mot de passe incorrect.");
             phone.Send("ok");
             phone.Type("Ancien mot de passe", Jobs.Password);
+            phone.Send($"type {phone.Number("Nouveau mot de passe")}");
+            phone.Tap("Button \"Enregistrer\"");
+            phone.WaitFor("Alert: Erreur / Impossible de changer le mot de passe.");
+            phone.Send("ok");
+            phone.Type("Nouveau mot de passe", "fresh987");
             phone.Tap("Button \"Enregistrer\"");
             phone.WaitFor("Alert:  / Mot de passe modifié avec succès.");
             phone.Send("ok");

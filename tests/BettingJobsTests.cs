@@ -92,6 +92,11 @@ namespace EvdaRen.Tests
             // The poll (every 10 s) moves the match clock on; the first market stays open.
             phone.WaitUntil(s => Regex.IsMatch(s, @"Label ""Half \d \d+'""") && !s.Contains(clock), "the clock moving on", seconds: 90);
             Assert.Contains("Row Label \"Draw\" | Label \"6,00\"", phone.Screen);
+            // Once polled, the market collapses and opens again with its odds.
+            phone.Tap("Button \"\"");
+            phone.WaitUntil(s => !s.Contains("Row Label \"Draw\""), "market collapsed");
+            phone.Tap("Button \"\"");
+            phone.WaitUntil(s => s.Contains("Row Label \"Draw\" | Label \"6,00\""), "market open again before the next poll", seconds: 4);
 
             // J19: search from the live page, then open a result.
             phone.Tap("search.svg");
@@ -101,6 +106,19 @@ namespace EvdaRen.Tests
             phone.WaitFor("Row Label \"Lens - Nice\"", "Row Label \"Spurs - Villa\"");
             phone.Tap("Row Label \"Spurs - Villa\"");
             phone.WaitFor("Label \"Spurs - Villa\"", "selected \"(Cotes standard)\"", "Label \"Match result\"");
+        }
+
+        [Fact]
+        public void LiveQuickPickThatTheSiteRefusesStaysOutOfTheSlip()
+        {
+            // J18: the site has ended the session, so it refuses the pick.
+            using var phone = Jobs.SignedIn();
+            Jobs.EndSession(phone);
+            phone.Tap("Label \"En direct\"");
+            phone.Tap("Label \"Football\"");
+            phone.Tap("Tap Label \"1,55\"");
+            phone.WaitFor("Alert: Erreur / Ce pari ne peut pas être placé.");
+            Assert.Contains(Cart(0), phone.Screen);
         }
 
         /// <summary>The test's own setup: single bets of these stakes placed on the site.</summary>
@@ -163,6 +181,13 @@ namespace EvdaRen.Tests
             phone.Send($"pick {phone.Number("Picker \"\" selected none")} 1");
             phone.WaitFor("Label \"12\" | Label \"Code du pari", "Label \"11\" | Label \"Code du pari", "selected \"2\"");
             Assert.DoesNotContain("Label \"100\" | Label \"Code du pari", phone.Screen);
+
+            // Ten more bets placed meanwhile: page 1 shows them, and the page list has a third page.
+            PlaceBets(user, 31, 32, 33, 34, 35, 36, 37, 38, 39, 40);
+            phone.Send($"pick {phone.Number("selected \"2\"")} 0");
+            phone.WaitFor("Label \"40\" | Label \"Code du pari", "Label \"31\" | Label \"Code du pari");
+            phone.Tap("Picker \"\"");
+            phone.WaitFor("(2) 3");
         }
     }
 }

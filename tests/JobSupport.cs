@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Net.Http;
 using System.Text;
+using Newtonsoft.Json.Linq;
 
 namespace EvdaRen.Tests
 {
@@ -32,6 +34,19 @@ namespace EvdaRen.Tests
             phone.Send($"type {phone.Number("Entry", 1)} {password}");
             phone.Tap("Button \"Se connecter\"");
             return phone;
+        }
+
+        /// <summary>
+        /// The site ends the phone's session (as when it expires): the session cookie that the app
+        /// keeps in its stored properties is signed out on the site.
+        /// </summary>
+        public static void EndSession(PhoneSession phone)
+        {
+            var store = JObject.Parse(File.ReadAllText(Path.Combine(phone.DataDir, "data", "com.evdaren.app", "files", "PropertyStore.json")));
+            var cookie = JArray.Parse((string)store["CookiesSet"]["value"])[0];
+            var request = new HttpRequestMessage(HttpMethod.Post, "/api/user/logout");
+            request.Headers.Add("Cookie", $"{cookie[0]}={cookie[1]}");
+            site.SendAsync(request).Result.EnsureSuccessStatusCode();
         }
 
         /// <summary>

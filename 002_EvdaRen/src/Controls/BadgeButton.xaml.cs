@@ -234,8 +234,8 @@ namespace EvdaRen.Controls
 			if (newValue != oldValue)
 			{
 				BadgeButton badgeButton = bindable as BadgeButton;
-				badgeButton.BadgeIconImage.Source = badgeButton.ImageSource;
 				badgeButton.BadgeIconImage.ReplaceStringMap = badgeButton.SvgDictNormal;
+				badgeButton.BadgeIconImage.Source = badgeButton.ImageSource;
 			}
 		}
 
@@ -244,8 +244,8 @@ namespace EvdaRen.Controls
 			if (newValue != oldValue)
 			{
 				BadgeButton badgeButton = bindable as BadgeButton;
-				// A null counter value would throw here, since ToString is called without a check.
-				badgeButton.BadgeCounterLabel.Text = newValue.ToString();
+				// A null counter value empties the label.
+				badgeButton.BadgeCounterLabel.Text = newValue?.ToString();
 			}
 		}
 
@@ -268,8 +268,8 @@ namespace EvdaRen.Controls
 			if (newValue != oldValue)
 			{
 				BadgeButton badgeButton = bindable as BadgeButton;
-				// Null text would throw here, as ToString is called on the new value directly.
-				badgeButton.BadgeTextLabel.Text = newValue.ToString();
+				// Null text empties the label.
+				badgeButton.BadgeTextLabel.Text = newValue?.ToString();
 			}
 		}
 

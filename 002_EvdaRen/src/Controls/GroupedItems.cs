@@ -81,6 +81,9 @@ namespace EvdaRen.Controls
                 return;
             groupednButtons._itemsStack.Children.Clear();
             groupednButtons._itemsStack.ColumnDefinitions.Clear();
+            // Null leaves the row empty.
+            if (newValue == null)
+                return;
             int num = 0;
             foreach (ContentView current in (System.Collections.IList)newValue)
             {
@@ -109,9 +112,9 @@ namespace EvdaRen.Controls
                 ++num;
             }
             groupednButtons.Content = (View)groupednButtons._itemsStack;
-            // Paints the item at SelectedIndex Normal and the first item Highlight, without
-            // changing SelectedIndex itself.
-            GroupedItems.OnSelectedIndexChanged((BindableObject)groupednButtons, (object)groupednButtons.SelectedIndex, (object)0);
+            // Paints the item at SelectedIndex Highlight, without changing SelectedIndex itself; an
+            // index past the new array's end highlights nothing.
+            GroupedItems.OnSelectedIndexChanged((BindableObject)groupednButtons, (object)(-1), (object)(groupednButtons.SelectedIndex < groupednButtons.Items.Length ? groupednButtons.SelectedIndex : -1));
         }
 
         /// <summary>

@@ -79,7 +79,8 @@ namespace EvdaRen.Models
             // The response is used as JSON with no status check; a null deserialization result
             // makes the loop throw.
             List<BetsHistoryModel.EventHistoryModel> list = (List<BetsHistoryModel.EventHistoryModel>)Newtonsoft.Json.JsonConvert.DeserializeObject<List<BetsHistoryModel.EventHistoryModel>>(response);
-            // Loaded events are appended to the existing items, so each run adds them again.
+            // Loaded events replace the existing items.
+            Clear();
             for(int i = 0; i < list.Count; i++)
             {
                 Add(list[i]);
@@ -91,7 +92,7 @@ namespace EvdaRen.Models
         /// null or non-numeric string throws. Example: "2.0" gives "2", "1.5" gives "1.50".
         /// </summary>
         string amountCounter(string amountOut) {
-            float res = float.Parse(amountOut, CultureInfo.InvariantCulture.NumberFormat);
+            double res = double.Parse(amountOut, CultureInfo.InvariantCulture.NumberFormat);
             return (int)res == res ? ((int)res).ToString() : res.ToString("0.00");
         }
 

@@ -39,7 +39,7 @@ namespace EvdaRen.ViewModels {
 					ItemsList = JsonConvert.DeserializeObject<List<T>>(stringData);
 				}
 
-				if(ItemsList.Count == 0) {
+				if(ItemsList == null || ItemsList.Count == 0) {
 					NavigationHandler.ChangeCurrentViewState(States.EmptyList, null);
 				} else {
 					NavigationHandler.ChangeCurrentViewState(States.Normal, null);

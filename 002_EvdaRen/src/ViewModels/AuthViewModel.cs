@@ -61,6 +61,7 @@ namespace EvdaRen.ViewModels {
         {
             try {
                 if(Username.Length != 8) throw new Exception(AppResources.wrongPhoneFormat);
+                if(Password != RegistrationConfirmedPassword) throw new Exception(AppResources.passwordsAreDifferent);
                 if(Username != null && Password != null && RegistrationConfirmedPassword != null && !string.IsNullOrEmpty(RegistrationFullName)) {
                     IsRunning = true;
 
@@ -85,7 +86,7 @@ namespace EvdaRen.ViewModels {
                 }
             }
             catch(Exception ex) {
-				if(ex.Message == null) {
+				if(ex is HttpRequestException) {
 					MessageHandler.DisplayErrorDescOnly(AppResources.connectionRefused);
 					CacheManager.Updater.CheckAppUpdateCommand?.Execute(true);
 				} else {

@@ -117,8 +117,8 @@ namespace EvdaRen.ViewModels
             get => currentPage;
             set
             {
-                // Page changes are serialized on the current PagesList instance.
-                lock (PagesList)
+                // Page changes are serialized on one lock object, which exists before the page list.
+                lock (pagesLock)
                 {
                     currentPage = value;
                     if (!pagesFirstSet)
@@ -130,6 +130,8 @@ namespace EvdaRen.ViewModels
                 }
             }
         }
+
+        readonly object pagesLock = new object();
 
         //Count of pages to show a history
         ObservableCollection<short> pagesList;
@@ -159,6 +161,8 @@ namespace EvdaRen.ViewModels
         /// Every read returns a new Command instance.
         /// </summary>
         public ICommand RefreshBetsHistoryCommand => new Command(RefreshBetsHistory);
+        /// <summary>Lets one refresh at a time rebuild Bets and ExpandedBets.</summary>
+        readonly System.Threading.SemaphoreSlim refreshGate = new System.Threading.SemaphoreSlim(1, 1);
         ///<summary> Command to expand or close the list </summary>
         public ICommand ShowOrHideCommand => new Command<BetsHistoryEventGroup>(ShowOrHide);
 
@@ -168,8 +172,9 @@ namespace EvdaRen.ViewModels
         async void RefreshBetsHistory()
         {
             // The load runs off the UI thread. Only the expand and collapse work is marshalled
-            // back in ShowOrHideGroup.
-            await System.Threading.Tasks.Task.Run(async () =>
+            // back in ShowOrHideGroup. A refresh started meanwhile waits for this one to finish.
+            await refreshGate.WaitAsync();
+            try { await System.Threading.Tasks.Task.Run(async () =>
             {
                 IsBusy = true;
 
@@ -210,11 +215,13 @@ namespace EvdaRen.ViewModels
                 ShowOrHideGroup(1);
                 ShowOrHideGroup(2);
 
-                // The view is set back to Normal after both loads. This also happens when a load
-                // has just set NoData.
-                NavigationHandler.ChangeCurrentViewState(States.Normal, null);
+                // The view is set back to Normal after the loads, unless both failed or the recent
+                // one failed with no archived bets, which leaves the NoData state they set.
+                if (newBets != null || oldBets != null)
+                    NavigationHandler.ChangeCurrentViewState(States.Normal, null);
                 IsBusy = false;
-            });
+            }); }
+            finally { refreshGate.Release(); }
         }
 
         async System.Threading.Tasks.Task<List<BetsHistoryModel>> RefreshNewHistory()
@@ -236,12 +243,13 @@ namespace EvdaRen.ViewModels
                 var response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.GET_USER_BETS_HISTORY, HttpMethod.Post, request);
                 var result = JObject.Parse(response);
 
-                // The page count is read only from the first response. Later refreshes keep the
-                // page list built then.
-                if (pagesFirstAddition)
+                // The page list is built from the first response, and again whenever the count
+                // of bets changes.
+                // The count token is parsed as an int, then truncated to short.
+                var count = (short)int.Parse(result.SelectToken("count").ToString());
+                if (pagesFirstAddition || count != pageCount)
                 {
-                    // The count token is parsed as an int, then truncated to short.
-                    pageCount = (short)int.Parse(result.SelectToken("count").ToString());
+                    pageCount = count;
                     AddPages(pageCount);
                     pagesFirstAddition = false;
                 }
@@ -265,17 +273,16 @@ namespace EvdaRen.ViewModels
             {
                 var now = DateTime.UtcNow.AddHours(1);
                 var weekAgo = now.Subtract(TimeSpan.FromDays(7));
-                var yearAgo = DateTime.UtcNow.AddYears(-1);
+                var yearAgo = weekAgo.AddYears(-1);
 
                 // These are day, month and four-digit year strings with no separators. "00" pads
                 // the day and month to two digits and leaves the year at full width.
                 string oldEnd = now.Day.ToString("00") + now.Month.ToString("00") + now.Year.ToString("00");
-                // The begin string takes its day and month from a week ago and its year from a
-                // year ago.
-                string oldBegin = weekAgo.Day.ToString("00") + weekAgo.Month.ToString("00") + yearAgo.Year.ToString("00");
+                // The begin string is the date a year before a week ago.
+                string oldBegin = yearAgo.Day.ToString("00") + yearAgo.Month.ToString("00") + yearAgo.Year.ToString("00");
 
-                // The archived request always asks for page 0, whatever CurrentPage is.
-                BetsHistoryRequestModel oldBetsRequest = new BetsHistoryRequestModel(oldBegin, oldEnd, showOnPage, true, true, true, 0, 0);
+                // The archived request asks for the same page as the recent one.
+                BetsHistoryRequestModel oldBetsRequest = new BetsHistoryRequestModel(oldBegin, oldEnd, showOnPage, true, true, true, CurrentPage, 0);
                 var oldRequest = JsonConvert.SerializeObject(oldBetsRequest);
 
                 var oldResponse = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.GET_OLD_USER_BETS_HISTORY, HttpMethod.Post, oldRequest);
@@ -368,20 +375,18 @@ namespace EvdaRen.ViewModels
         {
             try
             {
-                // This replaces the collection instance, so the CurrentPage setter locks on a new
-                // object from here on. It is filled first: the picker reads it on the main thread.
+                // This replaces the collection instance. It is filled first: the picker reads it on
+                // the main thread.
                 var pagesList = new ObservableCollection<short>();
-                // pages and showOnPage are both shorts, so this is integer division and num is
-                // always whole. For example, 25 / 10 gives 2, so the else branch is not reached.
-                double num = pages / showOnPage;
+                // Pages needed, rounded up below. For example, 25 bets give 2.5, so 3 pages.
+                double num = pages / (double)showOnPage;
                 double count;
                 if (num == (int)num)
                     count = num;
                 else
                     count = ((int)num) + 1;
-                // The loop runs while i <= count, so it adds count + 1 entries, numbered from 1. A
-                // count of 2 gives pages 1, 2 and 3.
-                for (short i = 0; i <= count; i++)
+                // The loop adds count entries, numbered from 1. A count of 2 gives pages 1 and 2.
+                for (short i = 0; i < count; i++)
                 {
                     pagesList.Add((short)(i + 1));
                 }

@@ -317,7 +317,8 @@ namespace EvdaRen.ViewModels
 
                     // Replacing the collection instead of refilling it goes through the private
                     // setter, which re-derives the tab and visibility.
-                    Bets = new ObservableCollection<CartModel.Bet>(CartData.bets);
+                    lock (_localCart)
+                        Bets = new ObservableCollection<CartModel.Bet>(CartData.bets);
                     CartCounter = Bets.Count;
                     Odds = (float)Math.Round(MultiplyOdds(), 2);
 
@@ -372,7 +373,8 @@ namespace EvdaRen.ViewModels
                     // cleared even when erasing fails on the server.
                     if (response != true.ToString().ToLower())
                         MessageHandler.DisplayErrorDescOnly(AppResources.couldntEraseCart);
-                    Bets.Clear();
+                    lock (_localCart)
+                        Bets.Clear();
                     CartCounter = 0;
                     Odds = 0;
                     CurrentBet = 0;
@@ -392,7 +394,8 @@ namespace EvdaRen.ViewModels
                 string body = JsonConvert.SerializeObject(pointerObj);
                 string response = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.REMOVE_FROM_CART_URL, System.Net.Http.HttpMethod.Post, body);
                 // The selection is removed locally regardless of the server response.
-                Bets.Remove(bet);
+                lock (_localCart)
+                    Bets.Remove(bet);
                 CartCounter = Bets.Count;
                 Odds = (float)Math.Round(MultiplyOdds(), 2);
                 if (Odds > 1000)
@@ -437,7 +440,8 @@ namespace EvdaRen.ViewModels
                             throw new Exception(ErrorCodes[result.SelectToken("status").Value<int>()]);
                         }
 
-                        Bets.Clear();
+                        lock (_localCart)
+                            Bets.Clear();
                         CartCounter = 0;
                         Odds = 0;
                         CurrentBet = 0;
@@ -451,6 +455,7 @@ namespace EvdaRen.ViewModels
                     }
                     catch (Exception ex)
                     {
+                        IsBusy = false;
                         MessageHandler.DisplayErrorDescOnly(ex.Message);
                     }
                 });
@@ -466,7 +471,7 @@ namespace EvdaRen.ViewModels
         /// </summary>
         private async void MakeSingleBet(CartModel.Bet bet)
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 bool confirmation = await MessageHandler.DisplayConfirmation(AppResources.confirmBet, AppResources.confirmSingleBetQuestion, AppResources.confirm, AppResources.cancel);
                 if (confirmation)
@@ -493,7 +498,12 @@ namespace EvdaRen.ViewModels
                     }
                     IsBusy = false;
                 }
-            });
+            }); }
+            catch (Exception ex)
+            {
+                IsBusy = false;
+                MessageHandler.DisplayErrorDescOnly(ex.Message);
+            }
         }
         private void RefreshEventsCount()
         {
@@ -566,6 +576,9 @@ namespace EvdaRen.ViewModels
                     Bets.Add(cartBet);
                 }
             }
+            Odds = (float)Math.Round(MultiplyOdds(), 2);
+            SelectedViewIndex = SelectedViewIndex;
+            BetsAreVisible = BetsAreVisible;
         }
 
         /// <summary>
@@ -583,6 +596,9 @@ namespace EvdaRen.ViewModels
                     ChangeCounterCommand?.Execute(false);
                 }
             }
+            Odds = (float)Math.Round(MultiplyOdds(), 2);
+            SelectedViewIndex = SelectedViewIndex;
+            BetsAreVisible = BetsAreVisible;
         }
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;

@@ -52,10 +52,11 @@ namespace EvdaRen.ViewModels
                         string response = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.PutMethodUrls.CHANGE_PASSWORD_URL, System.Net.Http.HttpMethod.Put, content);
 
                         HTTPResponseModel status = JsonConvert.DeserializeObject<HTTPResponseModel>(response);
-                        // Only statuses listed in ErrorCodes count as failures. Any other status,
-                        // including unknown ones, falls through to the success message.
+                        // Any nonzero status is a failure, told by its ErrorCodes text where it has one.
                         if (ErrorCodes.ContainsKey(status.status))
                             throw new Exception(ErrorCodes[status.status]);
+                        if (status.status != 0)
+                            throw new Exception(AppResources.errorUnableToChangePassword);
 
                         MessageHandler.DisplayInfo("", AppResources.passwordSuccessfullyChanged);
                         IsBusy = false;

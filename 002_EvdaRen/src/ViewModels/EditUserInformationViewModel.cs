@@ -44,10 +44,9 @@ namespace EvdaRen.ViewModels
 
         private async void SaveUserData()
         {
-            // The request is sent unless the address is empty and the document number equals the
-            // noInfo text. The grouping of the parentheses means most inputs pass, including the
-            // noInfo placeholders.
-            if((!string.IsNullOrEmpty(Address) || (!string.IsNullOrEmpty(DocumentNumber) && (Address != AppResources.noInfo)) || DocumentNumber != AppResources.noInfo))
+            // The request is sent unless both the address and the document number are empty or
+            // the noInfo text.
+            if((!string.IsNullOrEmpty(Address) && Address != AppResources.noInfo) || (!string.IsNullOrEmpty(DocumentNumber) && DocumentNumber != AppResources.noInfo))
             await Task.Run(async () => 
             {
                 try
@@ -59,8 +58,10 @@ namespace EvdaRen.ViewModels
                     string response = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.PutMethodUrls.UPDATE_USER_INFO, System.Net.Http.HttpMethod.Put, request);
 
                     HTTPResponseObjectModel result = JsonConvert.DeserializeObject<HTTPResponseObjectModel>(response);
-                    // A nonzero status shows no message and keeps the page open. Only exceptions
+                    // A nonzero status shows the save error and keeps the page open. Only exceptions
                     // reach the error state.
+                    if (result.status != 0)
+                        MessageHandler.DisplayErrorDescOnly(AppResources.errorUnableToSaveUserData);
                     if (result.status == 0)
                     {
                         MessageHandler.DisplayToast(AppResources.updateUserInfo);

@@ -210,7 +210,7 @@ namespace EvdaRen.ViewModels
         }
         private async void PlaceBet()
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 // The combined odds of the slip times the new rate may not pass 1000; for example,
                 // 250 × 5 = 1250 is refused before any request is sent.
@@ -227,17 +227,24 @@ namespace EvdaRen.ViewModels
                 };
                 string body = JsonConvert.SerializeObject(pointerObj);
                 string response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.ADD_TO_BETSLIP_URL, System.Net.Http.HttpMethod.Post, body);
-                // The bet goes into the local cart even when the server response is not checked.
+                // The bet goes into the local cart only once the server took it; a refusal or a
+                // reply that cannot be read is thrown and reported.
+                if (JsonConvert.DeserializeObject<HTTPResponseObjectModel>(response).status != 0)
+                    throw new Exception(Resources.AppResources.betCantBePurchased);
                 CacheManager.Cart.AddToLocalCart(new LocalBet()
                 {
                     big_bet_pointer = pointer,
                     eventId = SelectedCoef.betslipInfoFull.eventId
                 });
-            });
+            }); }
+            catch (Exception)
+            {
+                MessageHandler.DisplayErrorDescOnly(Resources.AppResources.betCantBePurchased);
+            }
         }
         private async void RemoveBet()
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 string pointer = SelectedCoef.betslipInfoFull.big_bet_pointer;
                 var pointerObj = new
@@ -247,7 +254,11 @@ namespace EvdaRen.ViewModels
                 string body = JsonConvert.SerializeObject(pointerObj);
                 string response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.REMOVE_FROM_CART_URL, System.Net.Http.HttpMethod.Post, body);
                 CacheManager.Cart.RemoveFromLocalCart(pointer);
-            });
+            }); }
+            catch (Exception)
+            {
+                MessageHandler.DisplayErrorDescOnly(Resources.AppResources.connectionError);
+            }
         }
         public override void RefreshData(params object[] data)
         {

@@ -225,7 +225,7 @@ namespace EvdaRen.ViewModels
         /// </summary>
         private async void PlaceQuickCoef(FullEventItemModel.Coefficient coef)
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 // Refuses a bet if the combined odds would exceed 1000; for example cart odds 250
                 // with rate 4.5 gives 1125 and is refused.
@@ -244,14 +244,22 @@ namespace EvdaRen.ViewModels
                 var pointerObj = new { bigBetPointer = pointer, LanguageCode = Application.Current.Properties["Language"] };
                 var body = JsonConvert.SerializeObject(pointerObj);                
                 var response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.ADD_TO_BETSLIP_URL, HttpMethod.Post, body);
-                // The local cart is updated even if the server response reports an error, since
-                // the response is not checked.
+                // The pick goes into the local cart only once the server took it; a refusal or a
+                // reply that cannot be read is thrown and reported.
+                if (JsonConvert.DeserializeObject<HTTPResponseObjectModel>(response).status != 0)
+                    throw new Exception(AppResources.betCantBePurchased);
                 CacheManager.Cart.AddToLocalCart(new LocalBet() { big_bet_pointer = pointer, eventId = coef.betslipInfoFull.eventId });
-            });
+            }); }
+            catch (Exception)
+            {
+                MessageHandler.DisplayErrorDescOnly(AppResources.betCantBePurchased);
+                // As with a refused pick above, the toggle runs again to flip the match back.
+                DetermineActionCommand?.Execute(coef);
+            }
         }
         private async void RemoveQuickCoef(FullEventItemModel.Coefficient coef)
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 var pointer = coef.betslipInfoFull.big_bet_pointer;
                 var pointerObj = new { bigBetPointer = pointer };
@@ -259,7 +267,11 @@ namespace EvdaRen.ViewModels
                 var response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.REMOVE_FROM_CART_URL, HttpMethod.Post, body);
                 // The local entry is removed by pointer regardless of the server result.
                 CacheManager.Cart.RemoveFromLocalCart(pointer);
-            });
+            }); }
+            catch (Exception)
+            {
+                MessageHandler.DisplayErrorDescOnly(AppResources.connectionError);
+            }
         }
         private void NavigateMatch(MatchesItemModel match)
         {

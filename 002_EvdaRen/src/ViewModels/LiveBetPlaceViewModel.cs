@@ -237,7 +237,7 @@ namespace EvdaRen.ViewModels
             }
             catch (Exception)
             {
-                TaskManager.Instance.UnregisterTask(KeepRefreshingCollectionTaskID);
+                NavigationHandler.ChangeCurrentViewState(States.NoData, AppResources.errorUnableToLoadFullEvent);
             }
         }
         async void KeepRefreshingCollection()
@@ -304,15 +304,15 @@ namespace EvdaRen.ViewModels
                                 ExpandedCoefs[index].Remove(abandonedCoef);
                             }
                         }
-                        // After this, Coefs and ExpandedCoefs hold the same group object at this
-                        // index. Collapsing then removes the items from both.
-                        Coefs[index] = ExpandedCoefs[index];
+                        // Coefs gets its own copy of the merged group, so collapsing, which empties
+                        // the shown group, leaves Coefs able to fill it again.
+                        Coefs[index] = new CoefficientGroup(group.Key, new ObservableCollection<FullEventItemModel.Coefficient>(ExpandedCoefs[index]));
                     }
                     OnPropertyChanged("ExpandedCoefs");
                 }
                 catch (Exception)
                 {
-                    TaskManager.Instance.UnregisterTask(KeepRefreshingCollectionTaskID);
+                    // A failed poll leaves the screen as it is; the next one tries again.
                 }
             }
         }
@@ -379,7 +379,7 @@ namespace EvdaRen.ViewModels
 
         async void PlaceBet()
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 // The combined odds of the cart times the new rate may not exceed 1000. Cart odds
                 // of 50 and a rate of 25 give 1250, so the bet is refused before any request is
@@ -403,16 +403,24 @@ namespace EvdaRen.ViewModels
 
                 var response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.ADD_TO_BETSLIP_URL, HttpMethod.Post, body);
 
+                // The bet goes into the local cart only once the server took it; a refusal or a
+                // reply that cannot be read is thrown and reported.
+                if (JsonConvert.DeserializeObject<HTTPResponseObjectModel>(response).status != 0)
+                    throw new Exception(AppResources.betCantBePurchased);
                 CacheManager.Cart.AddToLocalCart(new LocalBet()
                 {
                     big_bet_pointer = pointer,
                     eventId = SelectedCoef.betslipInfoFull.eventId
                 });
-            });
+            }); }
+            catch (Exception)
+            {
+                MessageHandler.DisplayErrorDescOnly(AppResources.betCantBePurchased);
+            }
         }
         async void RemoveBet()
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 var pointer = SelectedCoef.betslipInfoFull.big_bet_pointer;
 
@@ -422,7 +430,11 @@ namespace EvdaRen.ViewModels
                 var response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.REMOVE_FROM_CART_URL, HttpMethod.Post, body);
 
                 CacheManager.Cart.RemoveFromLocalCart(pointer);
-            });
+            }); }
+            catch (Exception)
+            {
+                MessageHandler.DisplayErrorDescOnly(AppResources.connectionError);
+            }
         }
     }
 }

@@ -234,7 +234,7 @@ namespace EvdaRen.ViewModels
         /// </summary>
         async void PlaceQuickCoef(FullEventItemModel.Coefficient coef)
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 if (CacheManager.Cart.Odds * coef.rate > 1000)
                 {
@@ -255,19 +255,28 @@ namespace EvdaRen.ViewModels
                 var body = JsonConvert.SerializeObject(pointerObj);
                 var response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.ADD_TO_BETSLIP_URL, HttpMethod.Post, body);
 
-                // The local cart is updated no matter what the server response holds.
+                // The pick goes into the local cart only once the server took it; a refusal or a
+                // reply that cannot be read is thrown and reported.
+                if (JsonConvert.DeserializeObject<HTTPResponseObjectModel>(response).status != 0)
+                    throw new Exception(AppResources.betCantBePurchased);
                 CacheManager.Cart.AddToLocalCart(new LocalBet
                 {
                     big_bet_pointer = pointer,
                     eventId = coef.betslipInfoFull.eventId
                 });
-            });
+            }); }
+            catch (Exception)
+            {
+                MessageHandler.DisplayErrorDescOnly(AppResources.betCantBePurchased);
+                // As with a refused pick above, DetermineAction runs again to clear the row.
+                DetermineActionCommand?.Execute(coef);
+            }
 
         }
 
         async void RemoveQuickCoef(FullEventItemModel.Coefficient coef)
         {
-            await Task.Run(async () =>
+            try { await Task.Run(async () =>
             {
                 var pointer = coef.betslipInfoFull.big_bet_pointer;
                 var pointerObj = new
@@ -276,9 +285,13 @@ namespace EvdaRen.ViewModels
                 };
                 var body = JsonConvert.SerializeObject(pointerObj);
                 string response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.REMOVE_FROM_CART_URL, HttpMethod.Post, body);
-                // As with adding, the local cart drops the pick whatever the response is.
+                // The local cart drops the pick whatever the response is.
                 CacheManager.Cart.RemoveFromLocalCart(pointer);
-            });
+            }); }
+            catch (Exception)
+            {
+                MessageHandler.DisplayErrorDescOnly(AppResources.connectionError);
+            }
         }
 
         void NavigateMatch(MatchesItemModel match)

@@ -134,7 +134,8 @@ namespace EvdaRen.ViewModels {
                     IsBusy = false;
                 }
                 catch {
-                    // On failure IsBusy is left true, and the view shows an empty list.
+                    // On failure the view shows an empty list.
+                    IsBusy = false;
                     NavigationHandler.ChangeCurrentViewState(States.EmptyList);
                 }
             });
@@ -161,6 +162,7 @@ namespace EvdaRen.ViewModels {
                     IsBusy = false;
                 }
                 catch (Exception e) {
+                    IsBusy = false;
                     NavigationHandler.ChangeCurrentViewState(States.Error, e.Message);
                 }
             });

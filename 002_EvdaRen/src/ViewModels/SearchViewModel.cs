@@ -50,7 +50,9 @@ namespace EvdaRen.ViewModels {
             get { return selectedItem; }
             set {
                 selectedItem = value;
-                NavigateToEventCommand?.Execute(null);
+                // A cleared selection opens nothing.
+                if (value != null)
+                    NavigateToEventCommand?.Execute(null);
                 OnPropertyChanged();
             }
         }
@@ -91,8 +93,8 @@ namespace EvdaRen.ViewModels {
         private async void Search() {
             try {
                 IsBusy = true;
-                // The search text is appended to the end of the URL as it is, with no encoding.
-                string url = Url + SearchString;
+                // The search text is escaped and appended to the end of the URL.
+                string url = Url + Uri.EscapeDataString(SearchString);
                 string response = await Handlers.SearchHandler.Instance.SendAsync(url, System.Net.Http.HttpMethod.Get);
                 // A null response shows the empty-list state instead of an error.
                 if (response == null) {
@@ -111,7 +113,7 @@ namespace EvdaRen.ViewModels {
                 OnPropertyChanged(nameof(ResultsList));
             }
             catch (Exception e) {
-                // On exceptions IsBusy stays true.
+                IsBusy = false;
                 NavigationHandler.ChangeCurrentViewState(States.Error, e.Message);
             }
         }

@@ -203,14 +203,15 @@ namespace EvdaRen.ViewModels
                     Address = userData.additional.address;
                     DocumentNumber = userData.additional.number_document;
                     PhoneNumber = userData.auth;
-                    // IsBusy is cleared before Balance and Currency are set. On failure the catch
-                    // never clears it here.
+                    // IsBusy is cleared before Balance and Currency are set, and by the catch on
+                    // failure.
                     IsBusy = false;
                     Balance = userData.personal.balance;
                     Currency = userData.personal.currency;
                 }
                 catch
                 {
+                    IsBusy = false;
                     NavigationHandler.ChangeCurrentViewState(States.NoData, AppResources.errorUnableToLoadUserData);
                 }
             });

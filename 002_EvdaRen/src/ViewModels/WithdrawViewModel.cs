@@ -103,12 +103,12 @@ namespace EvdaRen.ViewModels
                     // Status 0 is success; any other status shows the server's error message.
                     if (result.status != 0) MessageHandler.DisplayErrorDescOnly(result.error_message);
                     if (result.status == 0) MessageHandler.DisplayInfo(AppResources.withdrawType, AppResources.withdrawalRequested);
-                    // Only reached when the request succeeds; on an exception IsBusy stays true.
                     IsBusy = false;
                 }
             }
             catch
             {
+                IsBusy = false;
                 NavigationHandler.ChangeCurrentViewState(States.NoData, AppResources.errorUnableToCreateWithdrawal);
             }
         }
