@@ -10,7 +10,7 @@ namespace EvdaRen.Tests
         [Fact]
         public void RegisterThenProfileBalanceAndEditingTheProfile()
         {
-            // J2: sign up from LoginPage; a 7-digit phone is refused, then a confirmation that differs
+            // Sign up from LoginPage; a 7-digit phone is refused, then a confirmation that differs
             // from the password; 8 digits and the same password register and sign in.
             using var phone = new PhoneSession();
             phone.WaitFor("=== LoginPage ===");
@@ -32,7 +32,7 @@ namespace EvdaRen.Tests
             phone.Tap("Créer mon compte");
             phone.WaitFor("=== MainPage ===", "Label \"1500 HTG\"");
 
-            // J6: the wallet opens the profile; the side menu shows the name and balance and opens it too.
+            // The wallet opens the profile; the side menu shows the name and balance and opens it too.
             phone.Tap("wallet.svg");
             phone.WaitFor("TextCell \"Nom et prénom\" \"Marie Lafleur \"", $"TextCell \"Numéro de téléphone\" \"{user}\"",
                 "TextCell \"Adresse\" \"Aucune information\"");
@@ -41,7 +41,7 @@ namespace EvdaRen.Tests
             phone.Tap("Mon profil");
             phone.WaitFor("=== MainPage ===", "TextCell \"Devise\" \"HTG\"");
 
-            // J7: edit -> save shows a toast and the profile shows the new values; cancel keeps them.
+            // Edit -> save shows a toast and the profile shows the new values; cancel keeps them.
             phone.Tap("Button \"Modifier\"");
             phone.WaitFor("=== EditUserInformationPage ===");
             phone.Send($"type {phone.Number("Entry")} HT-4471");
@@ -60,7 +60,7 @@ namespace EvdaRen.Tests
         [Fact]
         public void ProfileOfASessionTheSiteEndedStopsLoading()
         {
-            // J6: a stored sign-in whose session the site has ended; the profile fails to load on
+            // A stored sign-in whose session the site has ended; the profile fails to load on
             // the next start and the header stops its spinner.
             string dataDir;
             using (var phone = Jobs.SignedIn())
@@ -75,7 +75,7 @@ namespace EvdaRen.Tests
         [Fact]
         public void WithdrawThenSeeItInTheHistoryAndCancelIt()
         {
-            // J8: cashiers, an amount of 0 does nothing, 250 is requested and leaves the balance.
+            // Cashiers, an amount of 0 does nothing, 250 is requested and leaves the balance.
             using var phone = Jobs.SignedIn();
             phone.Tap("hamburger_menu");
             phone.Tap("Label \"Retrait\"");
@@ -93,7 +93,7 @@ namespace EvdaRen.Tests
             phone.Tap("hamburger_menu");
             phone.WaitFor("=== SideMenuPage ===", "Label \"1250 HTG\"");
 
-            // J10: the history shows the one withdrawal and the first payment; the end date picker filters.
+            // The history shows the one withdrawal and the first payment; the end date picker filters.
             phone.Tap("Historique des opérations");
             var screen = phone.WaitFor("Montant : 250", "Montant : 1500", "Button \"X\"");
             Assert.Single(screen.Split('\n'), l => l.Contains("Label \"Retrait\""));
@@ -103,7 +103,7 @@ namespace EvdaRen.Tests
             phone.Send($"pick {phone.Number("DatePicker", 1)} {dates[1]}");
             phone.WaitFor("Montant : 250", "Montant : 1500");
 
-            // J11: the X cancels the open withdrawal and the site gives the amount back.
+            // The X cancels the open withdrawal and the site gives the amount back.
             phone.Tap("Button \"X\"");
             screen = phone.WaitFor("Label \"Annulé\"", "wallet.svg\" | Label \"1500 HTG\"");
             Assert.DoesNotContain("Button \"X\"", screen);
@@ -112,7 +112,6 @@ namespace EvdaRen.Tests
         [Fact]
         public void ChangePasswordRefusesAWrongOldOneThenTheNewOneSignsIn()
         {
-            // J12
             var user = Jobs.NewUser();
             using var phone = Jobs.SignIn(new PhoneSession(), user);
             phone.WaitFor("=== MainPage ===", "Label \"1500 HTG\"");

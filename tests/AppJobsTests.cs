@@ -13,8 +13,7 @@ using Xunit;
 namespace EvdaRen.Tests
 {
     /// <summary>
-    /// Slots (J5), update (J13), support (J14), rules (J21), language (J22), navigation (J23),
-    /// sleep and resume (J24).
+    /// Slots, update, support, rules, language, navigation, sleep and resume.
     /// </summary>
     public class AppJobsTests
     {

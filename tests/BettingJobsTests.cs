@@ -8,13 +8,13 @@ using Xunit;
 namespace EvdaRen.Tests
 {
     /// <summary>
-    /// Line, quick picks, event pages, live, search, the bet slip and the bets history (J15-J20, J9).
+    /// Line, quick picks, event pages, live, search, the bet slip and the bets history.
     /// </summary>
     public class BettingJobsTests
     {
         private static string Cart(int count) => $"Label \"{count}\" | Label \"Panier\"";
 
-        /// <summary>Logo -> Football -> France -> Ligue 1 (J15).</summary>
+        /// <summary>Logo -> Football -> France -> Ligue 1.</summary>
         private static void OpenLigue1(PhoneSession phone)
         {
             phone.Tap("Tap Image \"image\"");
@@ -39,7 +39,7 @@ namespace EvdaRen.Tests
             using var phone = Jobs.SignedIn();
             OpenLigue1(phone);
 
-            // J16: 1 / 2 on two rows add, a second tap on 1 removes.
+            // 1 / 2 on two rows add, a second tap on 1 removes.
             phone.Tap("Tap Label \"1,85\"");
             phone.WaitFor(Cart(1));
             phone.Tap("Tap Label \"3,00\"");
@@ -47,7 +47,7 @@ namespace EvdaRen.Tests
             phone.Tap("Tap Label \"1,85\"");
             phone.WaitFor(Cart(1));
 
-            // J17: the PSG - OM page, the Corners game, its draw added and removed.
+            // The PSG - OM page, the Corners game, its draw added and removed.
             phone.Tap("Tap BoxView");
             phone.WaitFor("Label \"PSG - OM\"", "selected \"(Cotes standard)\"", "Label \"Total goals\"");
             phone.Send($"pick {phone.Number("selected \"(Cotes standard)\"")} 1");
@@ -57,7 +57,7 @@ namespace EvdaRen.Tests
             phone.Tap("Row Label \"Draw\"");
             phone.WaitFor(Cart(1));
 
-            // J20: the slip holds the Lyon pick; clearing it empties it.
+            // The slip holds the Lyon pick; clearing it empties it.
             phone.Tap("Label \"Panier\"");
             phone.WaitFor("Row Label \"Lyon - Monaco\" | Label \"2\"", "Cote totale : 3");
             Assert.DoesNotContain("PSG - OM", phone.Screen);
@@ -98,7 +98,7 @@ namespace EvdaRen.Tests
             phone.Tap("Button \"\"");
             phone.WaitUntil(s => s.Contains("Row Label \"Draw\" | Label \"6,00\""), "market open again before the next poll", seconds: 4);
 
-            // J19: search from the live page, then open a result.
+            // Search from the live page, then open a result.
             phone.Tap("search.svg");
             phone.Type("placeholder \"Rechercher\"", "i");
             phone.WaitFor("Entry \"i\"");
@@ -111,7 +111,7 @@ namespace EvdaRen.Tests
         [Fact]
         public void LiveQuickPickThatTheSiteRefusesStaysOutOfTheSlip()
         {
-            // J18: the site has ended the session, so it refuses the pick.
+            // The site has ended the session, so it refuses the pick.
             using var phone = Jobs.SignedIn();
             Jobs.EndSession(phone);
             phone.Tap("Label \"En direct\"");
@@ -150,7 +150,7 @@ namespace EvdaRen.Tests
             phone.Tap("Tap Label \"3,00\"");
             phone.WaitFor(Cart(2));
 
-            // J20: two selections, one removed, stakes out of the limits and over the balance.
+            // Two selections, one removed, stakes out of the limits and over the balance.
             phone.Tap("Label \"Panier\"");
             phone.WaitFor("Row Label \"PSG - OM\"", "Row Label \"Lyon - Monaco\"", "Cote totale : 5,55");
             phone.Tap("Button \"X\"", phone.Screen.IndexOf("Lyon - Monaco") > phone.Screen.IndexOf("PSG - OM") ? 1 : 0);
@@ -170,7 +170,7 @@ namespace EvdaRen.Tests
             phone.WaitUntil(s => s.Contains("Toast: Vos paris ont été placés."), "placed toast", inOutput: true);
             phone.WaitFor("1224 HTG");
 
-            // J9: the bet heads the history (expanded), collapses and expands; page 2 has the oldest.
+            // The bet heads the history (expanded), collapses and expands; page 2 has the oldest.
             phone.Tap("hamburger_menu");
             phone.Tap("SideMenu.betsHistory.svg");
             phone.WaitFor("Label \"100\" | Label \"Code du pari", "Label \"Match result: PSG\"", "Picker \"\" selected none");

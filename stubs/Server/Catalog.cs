@@ -1,4 +1,4 @@
-// Stand-in for the betting site (issue 5): its catalogue, read from data.json, and the JSON shapes of
+// Stand-in for the betting site: its catalogue, read from data.json, and the JSON shapes of
 // events, outcomes and search rows. Written from the app's callers in 002_EvdaRen/src and API.md.
 using System.Text.Json.Nodes;
 
