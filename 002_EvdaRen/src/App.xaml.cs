@@ -32,13 +32,13 @@ namespace EvdaRen
 				// Holds a two-letter language name, as written below.
 				CultureInfo currentCultureInfo = new CultureInfo((string)Current.Properties["Language"]);
 				EvdaRen.Resources.AppResources.Culture = currentCultureInfo;
-				DependencyService.Get<Ihelper>().SetLocale(currentCultureInfo);
+				DependencyService.Get<ILocalize>().SetLocale(currentCultureInfo);
 			}
 			else
 			{
-				var culture = DependencyService.Get<Ihelper>().GetCurrentCultureInfo();
+				var culture = DependencyService.Get<ILocalize>().GetCurrentCultureInfo();
 				EvdaRen.Resources.AppResources.Culture = culture;
-				DependencyService.Get<Ihelper>().SetLocale(culture);
+				DependencyService.Get<ILocalize>().SetLocale(culture);
 				Current.Properties["Language"] = culture.TwoLetterISOLanguageName;
 
 				// The save is not awaited, so startup continues before the values reach storage.

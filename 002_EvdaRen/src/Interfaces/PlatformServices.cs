@@ -16,7 +16,7 @@ namespace EvdaRen
         bool? DownloadAppUpdate(string url);
     }
 
-    public interface Ihelper
+    public interface ILocalize
     {
         void SetLocale(CultureInfo culture);
         CultureInfo GetCurrentCultureInfo();

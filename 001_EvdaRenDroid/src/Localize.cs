@@ -2,13 +2,13 @@ using System.Globalization;
 using System.Threading;
 using EvdaRen.Droid;
 
-[assembly: Xamarin.Forms.Dependency(typeof(Helper))]
+[assembly: Xamarin.Forms.Dependency(typeof(Localize))]
 namespace EvdaRen.Droid
 {
     /// <summary>
-    /// Android culture helper: the phone's locale, and applying a culture to the app's threads.
+    /// Android localization: the phone's locale, and applying a culture to the app's threads.
     /// </summary>
-    public class Helper : Ihelper
+    public class Localize : ILocalize
     {
         public void SetLocale(CultureInfo culture)
         {
