@@ -42,16 +42,16 @@ namespace EvdaRen.Controls
         private static void ItemsSourcePropertyChanged(BindableObject bindable, object oldVal, object newVal)
         {
             IEnumerable items = newVal as IEnumerable;
-            ExtendedFlexLayout FlexLayout = (ExtendedFlexLayout)bindable;
+            ExtendedFlexLayout layout = (ExtendedFlexLayout)bindable;
             // Clearing first keeps views from an old source out of the new list, and a null source
             // leaves the layout empty.
-            FlexLayout.Children.Clear();
+            layout.Children.Clear();
 
             if (items != null)
             {
                 foreach (var item in items)
                 {
-                    FlexLayout.Children.Add(FlexLayout.CreateChildView(item));
+                    layout.Children.Add(layout.CreateChildView(item));
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace EvdaRen.Controls
         public static BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(GroupedItems), false,
             BindingMode.OneWay, null, new BindableProperty.BindingPropertyChangedDelegate(GroupedItems.OnToggleSwitched));
         public static BindableProperty ItemsProperty = BindableProperty.Create(nameof(Items), typeof(ContentView[]), typeof(GroupedItems), null,
-            BindingMode.OneWay, null, new BindableProperty.BindingPropertyChangedDelegate(GroupedItems.OnFramesSourceUpdated), null, null, null);
+            BindingMode.OneWay, null, new BindableProperty.BindingPropertyChangedDelegate(GroupedItems.OnItemsChanged), null, null, null);
         public static BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(GroupedItems), 0,
             BindingMode.OneWay, null, new BindableProperty.BindingPropertyChangedDelegate(GroupedItems.OnSelectedIndexChanged), null, null, null);
         public static BindableProperty ToggledColorProperty = BindableProperty.Create(nameof(ToggledColor), typeof(Color), typeof(GroupedItems), Color.Gray,
@@ -23,36 +23,36 @@ namespace EvdaRen.Controls
             typeof(BadgeButton), null, BindingMode.OneWay, null, null, null, null, null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object),
             typeof(BadgeButton), null, BindingMode.OneWay, null, null, null, null, null);
-        private Grid _itemsStack;
+        private Grid _itemsGrid;
 
         public bool IsToggled
         {
             get => (bool)this.GetValue(GroupedItems.IsToggledProperty);
-            set => this.SetValue(GroupedItems.IsToggledProperty, (object)value);
+            set => this.SetValue(GroupedItems.IsToggledProperty, value);
         }
 
         public ContentView[] Items
         {
             get => (ContentView[])this.GetValue(GroupedItems.ItemsProperty);
-            set => this.SetValue(GroupedItems.ItemsProperty, (object)value);
+            set => this.SetValue(GroupedItems.ItemsProperty, value);
         }
 
         public int SelectedIndex
         {
             get => (int)this.GetValue(GroupedItems.SelectedIndexProperty);
-            set => this.SetValue(GroupedItems.SelectedIndexProperty, (object)value);
+            set => this.SetValue(GroupedItems.SelectedIndexProperty, value);
         }
 
         public Color ToggledColor
         {
             get => (Color)this.GetValue(GroupedItems.ToggledColorProperty);
-            set => this.SetValue(GroupedItems.ToggledColorProperty, (object)value);
+            set => this.SetValue(GroupedItems.ToggledColorProperty, value);
         }
 
         public ICommand Command
         {
             get => (ICommand)this.GetValue(GroupedItems.CommandProperty);
-            set => this.SetValue(GroupedItems.CommandProperty, (object)value);
+            set => this.SetValue(GroupedItems.CommandProperty, value);
         }
 
         public object CommandParameter
@@ -63,7 +63,7 @@ namespace EvdaRen.Controls
 
         public GroupedItems()
         {
-            this._itemsStack = new Grid()
+            this._itemsGrid = new Grid()
             {
                 ColumnSpacing = 0.0,
                 RowSpacing = 0.0
@@ -73,48 +73,48 @@ namespace EvdaRen.Controls
         /// <summary>
         /// Rebuilds the row from scratch each time a different array is assigned.
         /// </summary>
-        private static void OnFramesSourceUpdated(BindableObject bindable, object oldValue, object newValue)
+        private static void OnItemsChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            GroupedItems groupednButtons = (GroupedItems)bindable;
+            GroupedItems group = (GroupedItems)bindable;
             // Reference comparison, so reassigning the same array does not rebuild.
             if (oldValue == newValue)
                 return;
-            groupednButtons._itemsStack.Children.Clear();
-            groupednButtons._itemsStack.ColumnDefinitions.Clear();
+            group._itemsGrid.Children.Clear();
+            group._itemsGrid.ColumnDefinitions.Clear();
             // Null leaves the row empty.
             if (newValue == null)
                 return;
-            int num = 0;
+            int column = 0;
             foreach (ContentView current in (System.Collections.IList)newValue)
             {
                 // One star column per item gives every item the same width, e.g. four items each
                 // take a quarter.
-                groupednButtons._itemsStack.ColumnDefinitions.Add(new ColumnDefinition()
+                group._itemsGrid.ColumnDefinitions.Add(new ColumnDefinition()
                 {
                     Width = new GridLength(1.0, GridUnitType.Star)
                 });
-                groupednButtons._itemsStack.Children.Add((View)(current as ContentView));
-                // Children were just cleared and filled in order, so Children[num] is current.
-                groupednButtons._itemsStack.Children[num].GestureRecognizers.Add(new TapGestureRecognizer()
+                group._itemsGrid.Children.Add(current);
+                // Children were just cleared and filled in order, so Children[column] is current.
+                group._itemsGrid.Children[column].GestureRecognizers.Add(new TapGestureRecognizer()
                 {
-                    Command = (ICommand)new Command((Action)(() =>
+                    Command = new Command(() =>
                               {
                                 // Selection is updated and repainted before the command runs, so
                                 // the command sees the new SelectedIndex. With no command, a tap
                                 // only selects.
-                                OnSelectedView(groupednButtons, current);
-                                if (groupednButtons.Command == null)
+                                OnSelectedView(group, current);
+                                if (group.Command == null)
                                     return;
-                                groupednButtons.Command.Execute(groupednButtons.CommandParameter);
-                                }))
+                                group.Command.Execute(group.CommandParameter);
+                                })
                 });
-                Grid.SetColumn(current as ContentView, num);
-                ++num;
+                Grid.SetColumn(current, column);
+                ++column;
             }
-            groupednButtons.Content = (View)groupednButtons._itemsStack;
+            group.Content = group._itemsGrid;
             // Paints the item at SelectedIndex Highlight, without changing SelectedIndex itself; an
             // index past the new array's end highlights nothing.
-            GroupedItems.OnSelectedIndexChanged((BindableObject)groupednButtons, (object)(-1), (object)(groupednButtons.SelectedIndex < groupednButtons.Items.Length ? groupednButtons.SelectedIndex : -1));
+            GroupedItems.OnSelectedIndexChanged(group, -1, group.SelectedIndex < group.Items.Length ? group.SelectedIndex : -1);
         }
 
         /// <summary>
@@ -123,9 +123,8 @@ namespace EvdaRen.Controls
         /// </summary>
         private static void OnSelectedView(BindableObject bindable, ContentView current)
         {
-            GroupedItems groupedButtons = (GroupedItems)bindable;
-            int index = Array.FindIndex<ContentView>(((GroupedItems)bindable).Items, (Predicate<ContentView>)(x => x == current));
-            groupedButtons.SelectedIndex = index;
+            GroupedItems group = (GroupedItems)bindable;
+            group.SelectedIndex = Array.FindIndex(group.Items, x => x == current);
         }
 
         /// <summary>
@@ -138,12 +137,12 @@ namespace EvdaRen.Controls
             if ((int)oldValue > -1)
             {
                 ContentView item = group.Items[(int)oldValue];
-                ((item as IColorizable))?.Paint(item, PaintMode.Normal);
+                (item as IColorizable)?.Paint(item, PaintMode.Normal);
             }
             if ((int)newValue > -1)
             {
                 ContentView item = group.Items[(int)newValue];
-                ((item as IColorizable))?.Paint(item, PaintMode.Highlight);
+                (item as IColorizable)?.Paint(item, PaintMode.Highlight);
             }
             // A negative index resets every item to Normal.
             if ((int)newValue >= 0)
@@ -151,7 +150,7 @@ namespace EvdaRen.Controls
             for (int index = 0; index < group.Items.Length; ++index)
             {
                 ContentView item = group.Items[index];
-                ((item as IColorizable))?.Paint(item, PaintMode.Normal);
+                (item as IColorizable)?.Paint(item, PaintMode.Normal);
             }
         }
 
@@ -166,12 +165,12 @@ namespace EvdaRen.Controls
             if ((bool)newValue)
             {
                 ContentView item = group.Items[group.SelectedIndex];
-                ((item as IColorizable))?.Paint(item, PaintMode.Highlight);
+                (item as IColorizable)?.Paint(item, PaintMode.Highlight);
             }
             else
             {
                 ContentView item = group.Items[group.SelectedIndex];
-                ((item as IColorizable))?.Paint(item, PaintMode.Normal);
+                (item as IColorizable)?.Paint(item, PaintMode.Normal);
             }
         }
     }

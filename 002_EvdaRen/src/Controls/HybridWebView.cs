@@ -10,14 +10,14 @@ namespace EvdaRen.Controls
         /// </summary>
         private Action<string> action;
 
-        public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(string), typeof(HybridWebView), (object)null);
+        public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(string), typeof(HybridWebView), null);
         public string Uri
         {
             get { return (string)GetValue(UriProperty); }
             set { SetValue(UriProperty, value); }
         }
 
-        public static readonly BindableProperty UriScriptProperty = BindableProperty.Create("UriScript", typeof(string), typeof(HybridWebView), (object)null);
+        public static readonly BindableProperty UriScriptProperty = BindableProperty.Create("UriScript", typeof(string), typeof(HybridWebView), null);
         public string UriScript
         {
             get { return (string)GetValue(UriScriptProperty); }
@@ -29,7 +29,7 @@ namespace EvdaRen.Controls
         /// <summary>
         /// Drops the callback so later page messages are ignored.
         /// </summary>
-        public void Cleanup() => this.action = (Action<string>)null;
+        public void Cleanup() => this.action = null;
 
         public void InvokeAction(string data)
         {

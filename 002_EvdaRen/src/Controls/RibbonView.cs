@@ -32,32 +32,32 @@ namespace EvdaRen.Controls
         public IEnumerable ItemsSource
         {
             get => (IEnumerable)this.GetValue(RibbonView.ItemsSourceProperty);
-            set => this.SetValue(RibbonView.ItemsSourceProperty, (object)value);
+            set => this.SetValue(RibbonView.ItemsSourceProperty, value);
         }
 
         public int SelectedItemIndex
         {
             get => (int)this.GetValue(RibbonView.SelectedItemIndexProperty);
-            set => this.SetValue(RibbonView.SelectedItemIndexProperty, (object)value);
+            set => this.SetValue(RibbonView.SelectedItemIndexProperty, value);
         }
 
         public Color TextColor
         {
             get => (Color)this.GetValue(RibbonView.TextColorProperty);
-            set => this.SetValue(RibbonView.TextColorProperty, (object)value);
+            set => this.SetValue(RibbonView.TextColorProperty, value);
         }
 
         [TypeConverter(typeof(FontSizeConverter))]
         public double FontSize
         {
             get => (double)this.GetValue(RibbonView.FontSizeProperty);
-            set => this.SetValue(RibbonView.FontSizeProperty, (object)value);
+            set => this.SetValue(RibbonView.FontSizeProperty, value);
         }
 
         public Color BarColor
         {
             get => (Color)this.GetValue(RibbonView.BarColorProperty);
-            set => this.SetValue(RibbonView.BarColorProperty, (object)value);
+            set => this.SetValue(RibbonView.BarColorProperty, value);
         }
 
         public RibbonView()

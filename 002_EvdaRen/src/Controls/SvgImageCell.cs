@@ -33,21 +33,21 @@ namespace EvdaRen.Controls
 
         public SvgImageCell()
         {
-            this.cachedImage = (SvgCachedImage)null;
-            this.nameLabel = (Label)null;
-            Grid grid1 = new Grid();
+            this.cachedImage = null;
+            this.nameLabel = null;
+            Grid grid = new Grid();
             // 0.25 against 1 star splits the width one fifth to the icon and four fifths to the
             // label.
-            ColumnDefinition columnDefinition1 = new ColumnDefinition()
+            ColumnDefinition iconColumn = new ColumnDefinition()
             {
                 Width = new GridLength(0.25, GridUnitType.Star)
             };
-            ColumnDefinition columnDefinition2 = new ColumnDefinition()
+            ColumnDefinition textColumn = new ColumnDefinition()
             {
                 Width = new GridLength(1.0, GridUnitType.Star)
             };
-            grid1.ColumnDefinitions.Add(columnDefinition1);
-            grid1.ColumnDefinitions.Add(columnDefinition2);
+            grid.ColumnDefinitions.Add(iconColumn);
+            grid.ColumnDefinitions.Add(textColumn);
             SvgCachedImage svgCachedImage = new SvgCachedImage();
             // The SVG is decoded at the 32x32 request measured in device-independent units, not at
             // its own size.
@@ -58,18 +58,18 @@ namespace EvdaRen.Controls
             svgCachedImage.HeightRequest = 32.0;
             svgCachedImage.WidthRequest = 32.0;
             svgCachedImage.Margin = new Thickness(10.0);
-            svgCachedImage.BitmapOptimizations = new bool?(true);
+            svgCachedImage.BitmapOptimizations = true;
             this.cachedImage = svgCachedImage;
             Label label = new Label();
             label.HorizontalOptions = LayoutOptions.StartAndExpand;
             label.VerticalOptions = LayoutOptions.CenterAndExpand;
             label.TextColor = Color.White;
             this.nameLabel = label;
-            Grid.SetColumn((BindableObject)this.cachedImage, 0);
-            Grid.SetColumn((BindableObject)this.nameLabel, 1);
-            grid1.Children.Add((View)this.cachedImage);
-            grid1.Children.Add((View)this.nameLabel);
-            this.View = (View)grid1;
+            Grid.SetColumn(this.cachedImage, 0);
+            Grid.SetColumn(this.nameLabel, 1);
+            grid.Children.Add(this.cachedImage);
+            grid.Children.Add(this.nameLabel);
+            this.View = grid;
         }
 
         /// <summary>
@@ -78,12 +78,12 @@ namespace EvdaRen.Controls
         /// </summary>
         protected override void OnBindingContextChanged()
         {
-            ((CachedImage)this.cachedImage).Source = (ImageSource)null;
+            ((CachedImage)this.cachedImage).Source = null;
             // Clearing the source first keeps a reused cell from showing the previous row's icon
             // while the new one loads.
             if (this.BindingContext != null)
             {
-                ((CachedImage)this.cachedImage).Source = (ImageSource)this.ImageSource;
+                ((CachedImage)this.cachedImage).Source = this.ImageSource;
                 this.nameLabel.Text = this.Text;
             }
             base.OnBindingContextChanged();

@@ -32,7 +32,7 @@ namespace EvdaRen.Controls
         public ICommand Command
         {
             get => (ICommand)this.GetValue(ToggleButton.CommandProperty);
-            set => this.SetValue(ToggleButton.CommandProperty, (object)value);
+            set => this.SetValue(ToggleButton.CommandProperty, value);
         }
 
         public object CommandParameter
@@ -44,19 +44,19 @@ namespace EvdaRen.Controls
         public string Text
         {
             get => (string)this.GetValue(ToggleButton.TextProperty);
-            set => this.SetValue(ToggleButton.TextProperty, (object)value);
+            set => this.SetValue(ToggleButton.TextProperty, value);
         }
 
         public Color HighlightColor
         {
             get => (Color)this.GetValue(ToggleButton.HighlightColorProperty);
-            set => this.SetValue(ToggleButton.HighlightColorProperty, (object)value);
+            set => this.SetValue(ToggleButton.HighlightColorProperty, value);
         }
 
         public Color NormalColor
         {
             get => (Color)this.GetValue(ToggleButton.NormalColorProperty);
-            set => this.SetValue(ToggleButton.NormalColorProperty, (object)value);
+            set => this.SetValue(ToggleButton.NormalColorProperty, value);
         }
 
         public ToggleButton()

@@ -211,12 +211,12 @@ namespace EvdaRen.ViewModels
                                         period = match.period,
                                         period_name = match.period_name,
                                         first_team = match1x2Data.Where(x => x.Key == match.ID).
-                                            Select(item => item.Where(с => с.ID == "111").FirstOrDefault()).
+                                            Select(item => item.Where(coef => coef.ID == "111").FirstOrDefault()).
                                             FirstOrDefault() ?? new FullEventItemModel.Coefficient(),
                                         draw = match1x2Data.Where(x => x.Key == match.ID).
-                                            Select(item => item.Where(с => с.ID == "112").FirstOrDefault()).FirstOrDefault() ?? new FullEventItemModel.Coefficient(),
+                                            Select(item => item.Where(coef => coef.ID == "112").FirstOrDefault()).FirstOrDefault() ?? new FullEventItemModel.Coefficient(),
                                         second_team = match1x2Data.Where(x => x.Key == match.ID).
-                                            Select(item => item.Where(с => с.ID == "113").FirstOrDefault()).FirstOrDefault() ?? new FullEventItemModel.Coefficient(),
+                                            Select(item => item.Where(coef => coef.ID == "113").FirstOrDefault()).FirstOrDefault() ?? new FullEventItemModel.Coefficient(),
                                         SelectedCoefIndex = -1,
                                         Toggled = false
                                     }))))));
