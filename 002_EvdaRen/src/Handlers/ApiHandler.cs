@@ -14,7 +14,7 @@ namespace EvdaRen.Handlers
         /// <summary>
         /// Each read builds a new HttpClient on Handler with the current base address.
         /// </summary>
-        protected override HttpClient _client => new HttpClient(Handler)
+        protected override HttpClient Client => new HttpClient(Handler)
         {
             BaseAddress = BaseAddress
         };

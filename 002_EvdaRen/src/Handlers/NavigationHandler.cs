@@ -33,12 +33,12 @@ namespace EvdaRen.Handlers
         /// async void: callers cannot await it or catch its exceptions. The state reset, the
         /// command and Loading run on a background thread before the view is built.
         /// </summary>
-        public static async void NavigateToView(Type type, bool shouldBeLoading = true, bool isRoot = false, ICommand execute = null, object commandParameter = null, params object[] args)
+        public static async void NavigateToView(Type type, bool shouldBeLoading = true, bool isRoot = false, ICommand command = null, object commandParameter = null, params object[] args)
         {
             await Task.Run(()=> {
                 ChangeCurrentViewState(States.Normal);
 
-                execute?.Execute(commandParameter);
+                command?.Execute(commandParameter);
 
                 if (shouldBeLoading)
                 {
@@ -50,13 +50,13 @@ namespace EvdaRen.Handlers
             {
                 // Views are UI objects, so they are built and pushed on the main thread.
                 // FindOrCreate always gives a fresh instance.
-                var _needView = InstanceManager.Instance.FindOrCreate(type, args);
+                var view = InstanceManager.Instance.FindOrCreate(type, args);
 
                 // isRoot selects the root push command instead of the ordinary stack push.
                 if(isRoot)
-                    ViewsManager.PushRootViewToStackCommand?.Execute(_needView);
+                    ViewsManager.PushRootViewToStackCommand?.Execute(view);
                 else
-                    ViewsManager.PushViewToStackCommand?.Execute(_needView);
+                    ViewsManager.PushViewToStackCommand?.Execute(view);
             });
         }
 

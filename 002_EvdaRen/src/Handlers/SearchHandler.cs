@@ -7,12 +7,12 @@ namespace EvdaRen.Handlers
     internal sealed class SearchHandler : WebHandler
     {
         /// <summary>
-        /// No property switches this address, unlike the other handlers. Each _client read builds a
+        /// No property switches this address, unlike the other handlers. Each Client read builds a
         /// new HttpClient.
         /// </summary>
         protected override Uri BaseAddress => new Uri(Settings.WebSettings.SEARCH_BASE_URL);
 
-        protected override HttpClient _client => new HttpClient(Handler)
+        protected override HttpClient Client => new HttpClient(Handler)
         {
             BaseAddress = BaseAddress
         };

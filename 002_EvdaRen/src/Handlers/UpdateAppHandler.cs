@@ -15,7 +15,7 @@ namespace EvdaRen.Handlers
         /// <summary>
         /// Each read makes a new HttpClient on Handler.
         /// </summary>
-        protected override HttpClient _client => new HttpClient(Handler)
+        protected override HttpClient Client => new HttpClient(Handler)
         {
             BaseAddress = BaseAddress
         };

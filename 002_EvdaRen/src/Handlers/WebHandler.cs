@@ -20,7 +20,7 @@ namespace EvdaRen.Handlers
         /// <summary>
         /// A new HttpClient on Handler; it is never disposed, so Handler and its cookies stay.
         /// </summary>
-        protected abstract HttpClient _client { get; }
+        protected abstract HttpClient Client { get; }
 
         protected HttpClientHandler Handler { get; private set; } = NewHandler();
 
@@ -38,7 +38,7 @@ namespace EvdaRen.Handlers
             if (body != null)
                 request.Content = new StringContent(body, Encoding.UTF8, "application/json");
 
-            var response = await _client.SendAsync(request);
+            var response = await Client.SendAsync(request);
             if (!response.IsSuccessStatusCode)
                 return null;
             return await response.Content.ReadAsStringAsync();

@@ -43,10 +43,10 @@ namespace EvdaRen.Managers
 
             // The constructor is chosen to match args. A type that is not a ContentView gives
             // null, and null is stored.
-            var _tempInstance = Activator.CreateInstance(type, args) as ContentView;
-            Instances.Add(type, _tempInstance);
+            var instance = Activator.CreateInstance(type, args) as ContentView;
+            Instances.Add(type, instance);
 
-            return _tempInstance;
+            return instance;
         }
     }
 }

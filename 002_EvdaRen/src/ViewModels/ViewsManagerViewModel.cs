@@ -18,14 +18,14 @@ namespace EvdaRen.ViewModels
         /// <summary>
         /// Shows, what view has to be shown
         /// </summary>
-        private static List<ContentView> _navigationViewStack { get; set; } = new List<ContentView>() {
+        private static List<ContentView> NavigationViewStack { get; set; } = new List<ContentView>() {
             new SlotsView()
         };
         /// <summary>
         /// The top of the stack is the last element; the stack is never left empty by the methods
         /// here.
         /// </summary>
-        public ContentView CurrentView => _navigationViewStack[_navigationViewStack.Count - 1];
+        public ContentView CurrentView => NavigationViewStack[NavigationViewStack.Count - 1];
 
         private string error = "";
         /// <summary>
@@ -80,12 +80,12 @@ namespace EvdaRen.ViewModels
             lock (_navLock)
             {
                 // The root view is never popped; going back from it quits the app instead.
-                if (_navigationViewStack.Count > 1)
+                if (NavigationViewStack.Count > 1)
                 {
-                    _navigationViewStack.RemoveAt(_navigationViewStack.Count - 1);
+                    NavigationViewStack.RemoveAt(NavigationViewStack.Count - 1);
                     OnPropertyChanged("CurrentView");
                 }
-                else if (_navigationViewStack.Count == 1)
+                else if (NavigationViewStack.Count == 1)
                 {
                     DependencyService.Get<IAppQuit>().Quit();
                 }
@@ -128,11 +128,11 @@ namespace EvdaRen.ViewModels
         {
             // Only one view of each type is kept: an existing one of the same type is removed and
             // the new one goes on top. A null view throws here.
-            if (_navigationViewStack.Any(i => i.GetType() == view.GetType()))
+            if (NavigationViewStack.Any(i => i.GetType() == view.GetType()))
             {
-                _navigationViewStack.Remove(_navigationViewStack.Where(i => i.GetType() == view.GetType()).First());
+                NavigationViewStack.Remove(NavigationViewStack.Where(i => i.GetType() == view.GetType()).First());
             }
-            _navigationViewStack.Add(view);
+            NavigationViewStack.Add(view);
             OnPropertyChanged("CurrentView");
         }
 
@@ -143,8 +143,8 @@ namespace EvdaRen.ViewModels
         public void PushRootViewToStack(ContentView view)
         {
             // Replaces the whole stack, so back navigation from the new root quits the app.
-            _navigationViewStack.Clear();
-            _navigationViewStack = new List<ContentView>() { view };
+            NavigationViewStack.Clear();
+            NavigationViewStack = new List<ContentView>() { view };
             OnPropertyChanged("CurrentView");
         }
         #endregion
