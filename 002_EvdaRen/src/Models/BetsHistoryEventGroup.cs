@@ -48,10 +48,10 @@ namespace EvdaRen.Models
             Date = date;
             Status = status;
             AmountIn = amountIn;
-            // AmountOut and Coef are normalised through amountCounter, while AmountIn is stored as
+            // AmountOut and Coef are normalised through FormatAmount, while AmountIn is stored as
             // given.
-            AmountOut = amountCounter(amountOut);
-            Coef = amountCounter(coef);
+            AmountOut = FormatAmount(amountOut);
+            Coef = FormatAmount(coef);
             Type = type;
             CountEvents = countEvents;
             Expanded = expanded;
@@ -78,7 +78,7 @@ namespace EvdaRen.Models
             var response = await ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.GET_OLD_BET_CONTENT, HttpMethod.Post, request);
             // The response is used as JSON with no status check; a null deserialization result
             // makes the loop throw.
-            List<BetsHistoryModel.EventHistoryModel> list = (List<BetsHistoryModel.EventHistoryModel>)Newtonsoft.Json.JsonConvert.DeserializeObject<List<BetsHistoryModel.EventHistoryModel>>(response);
+            List<BetsHistoryModel.EventHistoryModel> list = Newtonsoft.Json.JsonConvert.DeserializeObject<List<BetsHistoryModel.EventHistoryModel>>(response);
             // Loaded events replace the existing items.
             Clear();
             for(int i = 0; i < list.Count; i++)
@@ -91,8 +91,8 @@ namespace EvdaRen.Models
         /// Parses with the invariant culture, so the input must use '.' as decimal separator; a
         /// null or non-numeric string throws. Example: "2.0" gives "2", "1.5" gives "1.50".
         /// </summary>
-        string amountCounter(string amountOut) {
-            double res = double.Parse(amountOut, CultureInfo.InvariantCulture.NumberFormat);
+        string FormatAmount(string amount) {
+            double res = double.Parse(amount, CultureInfo.InvariantCulture.NumberFormat);
             return (int)res == res ? ((int)res).ToString() : res.ToString("0.00");
         }
 

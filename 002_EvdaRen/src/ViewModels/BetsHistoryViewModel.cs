@@ -111,7 +111,7 @@ namespace EvdaRen.ViewModels
 
         //Current page model
         short currentPage = 0;
-        short pageCount;
+        short betCount;
         public short CurrentPage
         {
             get => currentPage;
@@ -247,16 +247,14 @@ namespace EvdaRen.ViewModels
                 // of bets changes.
                 // The count token is parsed as an int, then truncated to short.
                 var count = (short)int.Parse(result.SelectToken("count").ToString());
-                if (pagesFirstAddition || count != pageCount)
+                if (pagesFirstAddition || count != betCount)
                 {
-                    pageCount = count;
-                    AddPages(pageCount);
+                    betCount = count;
+                    AddPages(betCount);
                     pagesFirstAddition = false;
                 }
 
-                var bets = result.SelectToken("d").ToObject<List<BetsHistoryModel>>();
-
-                return bets;
+                return result.SelectToken("d").ToObject<List<BetsHistoryModel>>();
             }
             catch
             {
@@ -298,7 +296,6 @@ namespace EvdaRen.ViewModels
                     {
                         OldBetsHistoryModel.OldBet item = oldObj.Bets[i];
 
-                        var date = DateTime.Parse(item.Date, CultureInfo.InvariantCulture);
                         bets.Add(new BetsHistoryModel()
                         {
                             amountIn = item.AmountIn.ToString(),
@@ -332,8 +329,8 @@ namespace EvdaRen.ViewModels
             await System.Threading.Tasks.Task.Run(() =>
             {
                 // First throws if the group's Id is not in Bets.
-                var b = Bets.Where(i => i.Id == group.Id).First();
-                var index = Bets.IndexOf(b);
+                var bet = Bets.Where(i => i.Id == group.Id).First();
+                var index = Bets.IndexOf(bet);
 
                 ShowOrHideGroup(index);
             });
@@ -371,7 +368,7 @@ namespace EvdaRen.ViewModels
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        void AddPages(short pages)
+        void AddPages(short betCount)
         {
             try
             {
@@ -379,14 +376,14 @@ namespace EvdaRen.ViewModels
                 // the main thread.
                 var pagesList = new ObservableCollection<short>();
                 // Pages needed, rounded up below. For example, 25 bets give 2.5, so 3 pages.
-                double num = pages / (double)showOnPage;
-                double count;
-                if (num == (int)num)
-                    count = num;
+                double exactPages = betCount / (double)showOnPage;
+                double pageCount;
+                if (exactPages == (int)exactPages)
+                    pageCount = exactPages;
                 else
-                    count = ((int)num) + 1;
-                // The loop adds count entries, numbered from 1. A count of 2 gives pages 1 and 2.
-                for (short i = 0; i < count; i++)
+                    pageCount = ((int)exactPages) + 1;
+                // The loop adds pageCount entries, numbered from 1. A pageCount of 2 gives pages 1 and 2.
+                for (short i = 0; i < pageCount; i++)
                 {
                     pagesList.Add((short)(i + 1));
                 }

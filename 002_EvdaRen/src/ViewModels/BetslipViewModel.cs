@@ -84,7 +84,7 @@ namespace EvdaRen.ViewModels
             }
         }
 
-        private readonly object _localCart = new object();
+        private readonly object cartLock = new object();
         private ObservableCollection<CartModel.Bet> bets = new ObservableCollection<CartModel.Bet>();
         public ObservableCollection<CartModel.Bet> Bets
         {
@@ -270,9 +270,9 @@ namespace EvdaRen.ViewModels
         {
             RefreshCartCommand?.Execute(null);
         }
-        private void ChangeCounter(bool Increase = true)
+        private void ChangeCounter(bool increase = true)
         {
-            if (Increase)
+            if (increase)
                 CartCounter++;
             else
                 CartCounter--;
@@ -313,12 +313,12 @@ namespace EvdaRen.ViewModels
                 {
                     string response = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.GET_CART_URL, System.Net.Http.HttpMethod.Get);
 
-                    CartModel CartData = JsonConvert.DeserializeObject<CartModel>(response);
+                    CartModel cartData = JsonConvert.DeserializeObject<CartModel>(response);
 
                     // Replacing the collection instead of refilling it goes through the private
                     // setter, which re-derives the tab and visibility.
-                    lock (_localCart)
-                        Bets = new ObservableCollection<CartModel.Bet>(CartData.bets);
+                    lock (cartLock)
+                        Bets = new ObservableCollection<CartModel.Bet>(cartData.bets);
                     CartCounter = Bets.Count;
                     Odds = (float)Math.Round(MultiplyOdds(), 2);
 
@@ -373,7 +373,7 @@ namespace EvdaRen.ViewModels
                     // cleared even when erasing fails on the server.
                     if (response != true.ToString().ToLower())
                         MessageHandler.DisplayErrorDescOnly(AppResources.couldntEraseCart);
-                    lock (_localCart)
+                    lock (cartLock)
                         Bets.Clear();
                     CartCounter = 0;
                     Odds = 0;
@@ -394,7 +394,7 @@ namespace EvdaRen.ViewModels
                 string body = JsonConvert.SerializeObject(pointerObj);
                 string response = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.REMOVE_FROM_CART_URL, System.Net.Http.HttpMethod.Post, body);
                 // The selection is removed locally regardless of the server response.
-                lock (_localCart)
+                lock (cartLock)
                     Bets.Remove(bet);
                 CartCounter = Bets.Count;
                 Odds = (float)Math.Round(MultiplyOdds(), 2);
@@ -440,7 +440,7 @@ namespace EvdaRen.ViewModels
                             throw new Exception(ErrorCodes[result.SelectToken("status").Value<int>()]);
                         }
 
-                        lock (_localCart)
+                        lock (cartLock)
                             Bets.Clear();
                         CartCounter = 0;
                         Odds = 0;
@@ -478,7 +478,7 @@ namespace EvdaRen.ViewModels
                 {
                     IsBusy = true;
                     var betCodes = new[] { bet.betslipInfo.big_bet_pointer };
-                    PlaceBetRequestModel requestData = new PlaceBetRequestModel(betCodes.ToArray(), (short)(CurrentBet != 0 ? CurrentBet : MinBet), (short)(CurrentBet != 0 ? CurrentBet : MinBet), true, true, -1);
+                    PlaceBetRequestModel requestData = new PlaceBetRequestModel(betCodes, (short)(CurrentBet != 0 ? CurrentBet : MinBet), (short)(CurrentBet != 0 ? CurrentBet : MinBet), true, true, -1);
 
                     string request = JsonConvert.SerializeObject(requestData);
                     string response = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.PostMethodUrls.CONFIRM_BET_URL, System.Net.Http.HttpMethod.Post, request);
@@ -539,12 +539,12 @@ namespace EvdaRen.ViewModels
         /// </summary>
         public void AddToLocalCart(LocalBet bet)
         {
-            lock (_localCart)
+            lock (cartLock)
             {
-                var existing = Bets.Select(x => x?.betslipInfo?.eventId).Contains(bet?.eventId.ToString());
+                var alreadyInCart = Bets.Select(x => x?.betslipInfo?.eventId).Contains(bet?.eventId.ToString());
 
                 // If bet not exists in cart add it, otherwise update its data
-                if (!existing)
+                if (!alreadyInCart)
                 {
                     var cartBet = new CartModel.Bet
                     {
@@ -587,7 +587,7 @@ namespace EvdaRen.ViewModels
         /// </summary>
         public void RemoveFromLocalCart(string pointer)
         {
-            lock (_localCart)
+            lock (cartLock)
             {
                 var existingBet = Bets.Where(i => i.betslipInfo.big_bet_pointer == pointer).FirstOrDefault();
                 if (existingBet != null)

@@ -28,13 +28,13 @@ namespace EvdaRen.ViewModels
             }
         }
 
-        public ICommand LoadFlatPageCommand { get => new Command(LoadFlatPage); }
+        public ICommand LoadChatPageCommand { get => new Command(LoadChatPage); }
 
         public JivoPageViewModel()
         {
-            LoadFlatPageCommand?.Execute(null);
+            LoadChatPageCommand?.Execute(null);
         }
-        private async void LoadFlatPage()
+        private async void LoadChatPage()
         {
             // Only a BaseUrl is set with no Html, so the web view loads the chat page from this
             // address. The try block covers the object creation only and not the page load.
@@ -62,7 +62,7 @@ namespace EvdaRen.ViewModels
         /// </summary>
         public void RefreshData()
         {
-            LoadFlatPageCommand?.Execute(null);
+            LoadChatPageCommand?.Execute(null);
         }
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 

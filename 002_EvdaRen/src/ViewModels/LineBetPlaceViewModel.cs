@@ -81,10 +81,10 @@ namespace EvdaRen.ViewModels
                 // a valid index.
                 if (value >= 0 && ExtGamesList != null && selectedAdditionalGameIndex < ExtGamesList.Count)
                 {
-                    KeyValuePair<int, AdditionalGamesModel.Game> currentExtGames = ExtGamesList[value];
+                    KeyValuePair<int, AdditionalGamesModel.Game> selectedExtGame = ExtGamesList[value];
                     // A game with no ID stands for the standard odds and reloads the main match.
-                    if (currentExtGames.Value.ID.HasValue)
-                        CurrentItem.ID = currentExtGames.Value.ID.Value;
+                    if (selectedExtGame.Value.ID.HasValue)
+                        CurrentItem.ID = selectedExtGame.Value.ID.Value;
                     else
                         CurrentItem.ID = CurrentMatch.ID;
                     TaskManager.Instance.RestartTask(RefreshCollectionTaskID);
@@ -139,11 +139,11 @@ namespace EvdaRen.ViewModels
                 // does not fetch the list again.
                 if (ExtGamesList.Count == 0) RefreshAdditionalGamesCommand?.Execute(null);
                 Coefs = new ObservableCollection<CoefficientGroup>(CurrentItem.coefGroups.GroupBy(x => x.ocGroupName)
-                .Select(g => new CoefficientGroup(g.Key, new ObservableCollection<FullEventItemModel.Coefficient>(g.Select(item => item)), false))
+                .Select(g => new CoefficientGroup(g.Key, new ObservableCollection<FullEventItemModel.Coefficient>(g), false))
                 .ToList());
                 // ExpandedCoefs starts with one empty, collapsed group for each group in Coefs, in
                 // the same order, so both share an index; ShowOrHideGroup relies on this.
-                ExpandedCoefs = new ObservableCollection<CoefficientGroup>(Coefs.Select(i => i = new CoefficientGroup(i.Key, new ObservableCollection<FullEventItemModel.Coefficient>(), false)));
+                ExpandedCoefs = new ObservableCollection<CoefficientGroup>(Coefs.Select(i => new CoefficientGroup(i.Key, new ObservableCollection<FullEventItemModel.Coefficient>(), false)));
                 // The first group opens after each load; every other group starts closed.
                 ShowOrHideGroup(0);
                 NavigationHandler.ChangeCurrentViewState(States.Normal);

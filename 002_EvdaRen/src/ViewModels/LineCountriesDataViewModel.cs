@@ -13,13 +13,12 @@ namespace EvdaRen.ViewModels
         public override uint RefreshCollectionTaskID { get; set; }
         public LineCountriesDataViewModel(object item)
         {
-            if(item is SportItemModel)
+            if(item is SportItemModel sport)
             {
-                SportItemModel localSportsModel = item as SportItemModel;
                 // The sport ID is added to the format string before string.Format runs, so only
                 // the language fills the placeholder.
-                Url = string.Format(WebSettings.DordanexBetsSystemUrls.COUNTRIES_ITEMS_URL + localSportsModel.ID, Application.Current.Properties["Language"]);
-                SportSelectedItem = item as SportItemModel;
+                Url = string.Format(WebSettings.DordanexBetsSystemUrls.COUNTRIES_ITEMS_URL + sport.ID, Application.Current.Properties["Language"]);
+                SportSelectedItem = sport;
                 // The country list loads through the task manager, which keeps the task ID for
                 // later refreshes.
                 RefreshCollectionTaskID = TaskManager.Instance.RegisterTask(RefreshCollection);
@@ -36,13 +35,13 @@ namespace EvdaRen.ViewModels
                 // the tapped country's ID and name.
                 if (value != null && value is CountryItemModel)
                 {
-                    ItemsToLineTournaments localTempItem = new ItemsToLineTournaments()
+                    ItemsToLineTournaments itemsToLineTournaments = new ItemsToLineTournaments()
                     {
                         sportID = SportSelectedItem.ID,
                         countryID = value.ID,
                         countryName = value.text
                     };
-                    NavigationHandler.NavigateToView(typeof(LineTournamentsView), true, false, null, null, localTempItem);
+                    NavigationHandler.NavigateToView(typeof(LineTournamentsView), true, false, null, null, itemsToLineTournaments);
                     OnPropertyChanged("");
                 }
             }

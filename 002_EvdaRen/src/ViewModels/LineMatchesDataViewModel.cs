@@ -177,7 +177,7 @@ namespace EvdaRen.ViewModels
             {
                 await Task.Run(() =>
                 {
-                    int lastSelectedCoef = -1;
+                    int tappedCoefIndex = -1;
                     // Assumes the event is still in the current list; if the list was replaced
                     // without it, LastMatch is null and the lookup below throws inside the task.
                     LastMatch = MatchesGroups.Where(
@@ -186,15 +186,15 @@ namespace EvdaRen.ViewModels
                     // The outcome is matched by big_bet_pointer; if none matches, the index stays
                     // -1.
                     if (LastMatch.first_team?.betslipInfoFull?.big_bet_pointer == coef.betslipInfoFull.big_bet_pointer)
-                        lastSelectedCoef = 0;
+                        tappedCoefIndex = 0;
                     if (LastMatch.draw?.betslipInfoFull?.big_bet_pointer == coef.betslipInfoFull.big_bet_pointer)
-                        lastSelectedCoef = 1;
+                        tappedCoefIndex = 1;
                     if (LastMatch.second_team?.betslipInfoFull?.big_bet_pointer == coef.betslipInfoFull.big_bet_pointer)
-                        lastSelectedCoef = 2;
+                        tappedCoefIndex = 2;
 
-                    if (LastMatch.SelectedCoefIndex != lastSelectedCoef)
+                    if (LastMatch.SelectedCoefIndex != tappedCoefIndex)
                     {
-                        LastMatch.SelectedCoefIndex = lastSelectedCoef;
+                        LastMatch.SelectedCoefIndex = tappedCoefIndex;
                         LastMatch.Toggled = true;
 
                         PlaceQuickCoefCommand?.Execute(coef);

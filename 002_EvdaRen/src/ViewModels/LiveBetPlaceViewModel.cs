@@ -28,8 +28,8 @@ namespace EvdaRen.ViewModels
                 currentItem = value;
                 // Reads the period fields from CurrentMatch, so CurrentMatch must be set before
                 // CurrentItem, as the constructor does. value.time is in seconds and is cut to
-                // whole minutes: 2730 gives "45'". A null time makes the cast throw.
-                TotalMinutes = CurrentMatch.period_name + " " + CurrentMatch.period + " " + ((int)TimeSpan.FromSeconds((double)value.time).TotalMinutes).ToString() + "'";
+                // whole minutes: 2730 gives "45'".
+                TotalMinutes = CurrentMatch.period_name + " " + CurrentMatch.period + " " + ((int)TimeSpan.FromSeconds(value.time).TotalMinutes).ToString() + "'";
                 OnPropertyChanged();
             }
         }
@@ -220,7 +220,7 @@ namespace EvdaRen.ViewModels
                 {
                     foreach (var item in groups)
                     {
-                        result.Add(new CoefficientGroup(item.Key, new ObservableCollection<FullEventItemModel.Coefficient>(item.Select(coef => coef))));
+                        result.Add(new CoefficientGroup(item.Key, new ObservableCollection<FullEventItemModel.Coefficient>(item)));
                     }
                     Coefs = result;
                 }
@@ -228,7 +228,7 @@ namespace EvdaRen.ViewModels
                 // Builds one empty group per entry in Coefs, with the same keys in the same order.
                 // ShowOrHideGroup and the refresh loop depend on the indexes in the two
                 // collections matching.
-                ExpandedCoefs = new ObservableCollection<CoefficientGroup>(Coefs.Select(i => i = new CoefficientGroup(i.Key, new ObservableCollection<FullEventItemModel.Coefficient>(), false)));
+                ExpandedCoefs = new ObservableCollection<CoefficientGroup>(Coefs.Select(i => new CoefficientGroup(i.Key, new ObservableCollection<FullEventItemModel.Coefficient>(), false)));
 
                 // Opens the first market. Each full refresh rebuilds ExpandedCoefs, so every other
                 // group comes back collapsed.

@@ -117,11 +117,11 @@ namespace EvdaRen.ViewModels
 
                 var index = -1;
 
-                bool break1 = false;
+                bool found = false;
 
-                // break1 ends the outer loop once the event is found. The inner break only leaves
+                // found ends the outer loop once the event is found. The inner break only leaves
                 // the tournament being scanned.
-                for (int i = 0; i < MatchesGroups.Count && !break1; i++)
+                for (int i = 0; i < MatchesGroups.Count && !found; i++)
                 {
                     for (int j = 0; j < MatchesGroups[i].Count; j++)
                     {
@@ -165,7 +165,7 @@ namespace EvdaRen.ViewModels
                                 }
                             }
 
-                            break1 = true;
+                            found = true;
                             break;
                         }
                     }
@@ -297,7 +297,7 @@ namespace EvdaRen.ViewModels
         void NavigateMatch(MatchesItemModel match)
         {
             // Goes through SelectedItem so navigation to the match view stays in one place.
-            SelectedItem = match ?? null;
+            SelectedItem = match;
         }
 
     }

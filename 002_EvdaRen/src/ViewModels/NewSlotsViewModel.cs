@@ -118,8 +118,8 @@ namespace EvdaRen.ViewModels {
                 string body = JsonConvert.SerializeObject(data);
                 string response = await ApiHandler.Instance.SendAsync(WebSettings.SlotsSystemUrls.SLOTS_CREATE_SESSION, HttpMethod.Post, body);
                 JObject result = JObject.Parse(response);
-                NewSlotsSessionModel gameModel = result.SelectToken("result").ToObject<NewSlotsSessionModel>();
-                NavigationHandler.PushToPage(new WebViewSlotPage(gameModel.SessionUrl), false);
+                NewSlotsSessionModel sessionModel = result.SelectToken("result").ToObject<NewSlotsSessionModel>();
+                NavigationHandler.PushToPage(new WebViewSlotPage(sessionModel.SessionUrl), false);
             }
             catch {}
         }

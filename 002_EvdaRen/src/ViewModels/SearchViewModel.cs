@@ -22,7 +22,7 @@ namespace EvdaRen.ViewModels {
             }
         }
 
-        public new string Url { get; set; } = "";
+        public string Url { get; set; } = "";
 
         public bool IsBusy {
             get { return isBusy; }
@@ -103,8 +103,7 @@ namespace EvdaRen.ViewModels {
                     return;
                 }
 
-                SearchModel.SearchResult[] localList = JsonConvert.DeserializeObject<SearchModel.SearchResult[]>(response);
-                ResultsList = new ObservableCollection<SearchModel.SearchResult>(localList);
+                ResultsList = new ObservableCollection<SearchModel.SearchResult>(JsonConvert.DeserializeObject<SearchModel.SearchResult[]>(response));
 
                 NavigationHandler.ChangeCurrentViewState(States.Normal);
 

@@ -22,7 +22,7 @@ namespace EvdaRen.ViewModels
     class WithdrawViewModel : INotifyPropertyChanged, IRefreshable
     {
         private List<CashierModel> cashiersList;
-        private CashierModel cashier;
+        private CashierModel selectedCashier;
 
         public List<CashierModel> CashiersList
         {
@@ -35,10 +35,10 @@ namespace EvdaRen.ViewModels
         }
         public CashierModel SelectedCashier
         {
-            get => cashier;
+            get => selectedCashier;
             set
             {
-                cashier = value;
+                selectedCashier = value;
                 OnPropertyChanged();
             }
         }
@@ -75,8 +75,7 @@ namespace EvdaRen.ViewModels
                     var response = await ApiHandler.Instance.SendAsync(WebSettings.GetMethodUrls.CASHIERS_LIST_URL, HttpMethod.Get);
                     JObject result = JObject.Parse(response);
                     // A response without a "result" token throws and shows the NoData state.
-                    List<CashierModel> cashiers = result.SelectToken("result").ToObject<List<CashierModel>>();
-                    CashiersList = cashiers;
+                    CashiersList = result.SelectToken("result").ToObject<List<CashierModel>>();
                     NavigationHandler.ChangeCurrentViewState(States.Normal);
                 }
                 catch
