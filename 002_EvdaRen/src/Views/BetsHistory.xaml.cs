@@ -19,8 +19,8 @@ namespace EvdaRen.Views
         {
             // The header button's CommandParameter is bound to the group itself, so the cast
             // yields the tapped bet.
-            BetsHistoryEventGroup expandedEvent = (BetsHistoryEventGroup)((Button)sender).CommandParameter;
-            (BindingContext as BetsHistoryViewModel)?.ShowOrHideCommand?.Execute(expandedEvent);
+            BetsHistoryEventGroup betGroup = (BetsHistoryEventGroup)((Button)sender).CommandParameter;
+            (BindingContext as BetsHistoryViewModel)?.ShowOrHideCommand?.Execute(betGroup);
         }
 
         private void Refreshing(object sender, EventArgs e)

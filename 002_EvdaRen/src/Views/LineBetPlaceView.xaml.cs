@@ -25,21 +25,21 @@ namespace EvdaRen.Views
         void HeaderTapped(object sender, EventArgs args)
         {
             // The header button's CommandParameter is bound to the group itself.
-            var cell = (CoefficientGroup)(sender as Button).CommandParameter;
+            var group = (CoefficientGroup)(sender as Button).CommandParameter;
             var vm = BindingContext as LineBetPlaceViewModel;
-            vm?.ShowOrHideCommand?.Execute(cell);
+            vm?.ShowOrHideCommand?.Execute(group);
         }
 
         void CoefTapped(object sender, ItemTappedEventArgs args)
         {
-            var cell = (sender as ListView).SelectedItem as FullEventItemModel.Coefficient;
+            var coefficient = (sender as ListView).SelectedItem as FullEventItemModel.Coefficient;
             var vm = BindingContext as LineBetPlaceViewModel;
             if (SelectedItem != null)
             {
-                if (SelectedItem != cell)
+                if (SelectedItem != coefficient)
                 {
-                    SelectedItem = cell;
-                    vm.SelectedCoef = cell;
+                    SelectedItem = coefficient;
+                    vm.SelectedCoef = coefficient;
                 }
                 else
                 {
@@ -52,8 +52,8 @@ namespace EvdaRen.Views
             }
             else
             {
-                SelectedItem = cell;
-                vm.SelectedCoef = cell;
+                SelectedItem = coefficient;
+                vm.SelectedCoef = coefficient;
             }
         }
 

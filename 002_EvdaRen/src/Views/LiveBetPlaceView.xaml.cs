@@ -21,23 +21,23 @@ namespace EvdaRen.Views
         {
             // CommandParameter is bound to the group header's own item, which is the
             // CoefficientGroup to expand or collapse.
-            var item = (CoefficientGroup)((Button)sender).CommandParameter;
-            (this.BindingContext as LiveBetPlaceViewModel)?.ShowOrHideCommand?.Execute(item);
+            var group = (CoefficientGroup)((Button)sender).CommandParameter;
+            (this.BindingContext as LiveBetPlaceViewModel)?.ShowOrHideCommand?.Execute(group);
         }
 
         private void CoefTapped(object sender, ItemTappedEventArgs args)
         {
             // ListView keeps its own SelectedItem, so a second tap on the same row still reports
             // that row; the comparison below turns that into a deselect.
-            var item = (sender as ListView).SelectedItem as FullEventItemModel.Coefficient;
-            var model = (this.BindingContext as LiveBetPlaceViewModel);
+            var coefficient = (sender as ListView).SelectedItem as FullEventItemModel.Coefficient;
+            var model = this.BindingContext as LiveBetPlaceViewModel;
 
             if (SelectedItem != null)
             {
-                if (SelectedItem != item)
+                if (SelectedItem != coefficient)
                 {
-                    SelectedItem = item;
-                    model.SelectedCoef = item;
+                    SelectedItem = coefficient;
+                    model.SelectedCoef = coefficient;
                 }
                 else
                 {
@@ -50,8 +50,8 @@ namespace EvdaRen.Views
             }
             else
             {
-                SelectedItem = item;
-                model.SelectedCoef = item;
+                SelectedItem = coefficient;
+                model.SelectedCoef = coefficient;
             }
         }
 

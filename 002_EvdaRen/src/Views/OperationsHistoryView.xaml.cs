@@ -30,12 +30,12 @@ namespace EvdaRen.Views
 
 		void Refreshing (object sender, EventArgs e)
 		{
-			ListView view = sender as ListView;
-			view.RefreshCommand?.Execute(null);
+			ListView listView = sender as ListView;
+			listView.RefreshCommand?.Execute(null);
 			// The ListView's RefreshCommand is never bound in the markup, so this line usually
 			// does nothing; EndRefresh still clears the pull spinner, and the IsBusy overlay shows
 			// loading instead.
-			view.EndRefresh ();
+			listView.EndRefresh ();
 		}
 	}
 }

@@ -17,10 +17,10 @@ namespace EvdaRen.Views
 
         void ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var ob = e.Item as NavigationItem;
+            var item = e.Item as NavigationItem;
             // Items that are not NavigationItem, or that have no Command, are ignored;
             // SelectionMode is None, so tapping runs the command without leaving a row selected.
-            ob?.Command?.Execute(null);
+            item?.Command?.Execute(null);
         }
     }
 }

@@ -20,12 +20,12 @@ namespace EvdaRen.Views
 
         void Refreshing(object sender, EventArgs e)
         {
-            var ListView = sender as ListView;
+            var listView = sender as ListView;
 
             // EndRefresh runs right after Execute returns, so the spinner only covers synchronous
             // work.
-            ListView.RefreshCommand?.Execute(null);
-            ListView.EndRefresh();
+            listView.RefreshCommand?.Execute(null);
+            listView.EndRefresh();
         }
 
     }
