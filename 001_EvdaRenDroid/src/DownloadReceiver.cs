@@ -9,7 +9,7 @@ namespace EvdaRen.Droid
     /// </summary>
     public class DownloadReceiver : BroadcastReceiver
     {
-        private const string ApkMimeType = "application/vnd.android.package-archive";
+        internal const string ApkMimeType = "application/vnd.android.package-archive";
 
         public override void OnReceive(Context context, Intent intent)
         {

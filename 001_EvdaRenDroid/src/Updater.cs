@@ -24,8 +24,8 @@ namespace EvdaRen.Droid
         /// <returns>True if specified path to file exists; otherwise, false.</returns>
         public bool CheckIfDownloadedFileExists()
         {
-            var _localFile = new Java.IO.File(FilePath);
-            if (_localFile.Exists())
+            var localFile = new Java.IO.File(FilePath);
+            if (localFile.Exists())
             {
                 return true;
             }
@@ -48,16 +48,16 @@ namespace EvdaRen.Droid
             }
             try
             {
-                var mUri = global::Android.Net.Uri.Parse(url);
-                var request = new DownloadManager.Request(mUri);
+                var uri = global::Android.Net.Uri.Parse(url);
+                var request = new DownloadManager.Request(uri);
                 request.SetTitle("ParyajPam");
                 request.AllowScanningByMediaScanner();
                 request.SetDestinationInExternalPublicDir(global::Android.OS.Environment.DirectoryDownloads, Path.GetFileName(url));
                 request.SetNotificationVisibility(DownloadVisibility.VisibleNotifyCompleted);
-                request.SetMimeType("application/vnd.android.package-archive");
-                var dm = (DownloadManager)Application.Context.GetSystemService(Context.DownloadService);
+                request.SetMimeType(DownloadReceiver.ApkMimeType);
+                var downloadManager = (DownloadManager)Application.Context.GetSystemService(Context.DownloadService);
                 Application.Context.RegisterReceiver(new DownloadReceiver(), new IntentFilter(DownloadManager.ActionDownloadComplete));
-                dm.Enqueue(request);
+                downloadManager.Enqueue(request);
                 return true;
             }
             catch (System.Exception)
