@@ -21,7 +21,7 @@ namespace EvdaRen.Models
             {
                 return (first_name != "" ? first_name + "; " : "") +
                        (address != "" ? address + "; " : "") +
-                       (phone != "" ? phone + "; " : ""); ;
+                       (phone != "" ? phone + "; " : "");
             }
         }
     }

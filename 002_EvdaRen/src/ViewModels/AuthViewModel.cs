@@ -71,9 +71,9 @@ namespace EvdaRen.ViewModels {
 
 					string result = await ApiHandler.Instance.RegisterAsync(WebSettings.PostMethodUrls.REGISTER_URL, HttpMethod.Post, request);
 
-					var status = JsonConvert.DeserializeObject<HTTPResponseObjectModel>(result);
+					var registerResponse = JsonConvert.DeserializeObject<HTTPResponseObjectModel>(result);
 
-					if(status.error_message == null) {
+					if(registerResponse.error_message == null) {
 						AuthCommand?.Execute(null);
 					} else {
 						MessageHandler.DisplayErrorDescOnly(AppResources.regError);

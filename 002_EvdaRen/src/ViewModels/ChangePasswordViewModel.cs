@@ -51,11 +51,11 @@ namespace EvdaRen.ViewModels
                         string content = JsonConvert.SerializeObject(passModel);
                         string response = await Handlers.ApiHandler.Instance.SendAsync(WebSettings.PutMethodUrls.CHANGE_PASSWORD_URL, System.Net.Http.HttpMethod.Put, content);
 
-                        HTTPResponseModel status = JsonConvert.DeserializeObject<HTTPResponseModel>(response);
+                        HTTPResponseModel result = JsonConvert.DeserializeObject<HTTPResponseModel>(response);
                         // Any nonzero status is a failure, told by its ErrorCodes text where it has one.
-                        if (ErrorCodes.ContainsKey(status.status))
-                            throw new Exception(ErrorCodes[status.status]);
-                        if (status.status != 0)
+                        if (ErrorCodes.ContainsKey(result.status))
+                            throw new Exception(ErrorCodes[result.status]);
+                        if (result.status != 0)
                             throw new Exception(AppResources.errorUnableToChangePassword);
 
                         MessageHandler.DisplayInfo("", AppResources.passwordSuccessfullyChanged);

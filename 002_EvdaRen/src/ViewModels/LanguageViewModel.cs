@@ -29,8 +29,8 @@ namespace EvdaRen.ViewModels
                 // stored language unchanged.
                 if (value >= 0)
                 {
-                    CultureInfo cult = Languages[value];
-                    Application.Current.Properties["Language"] = cult.Name;
+                    CultureInfo culture = Languages[value];
+                    Application.Current.Properties["Language"] = culture.Name;
                     // The save is fire-and-forget, so the setter does not wait for it to finish
                     // and does not see a failed save.
                     Task.Run(async () => await Application.Current.SavePropertiesAsync());
