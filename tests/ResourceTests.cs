@@ -21,7 +21,7 @@ namespace EvdaRen.Tests
         [Fact]
         public void EveryImageNameTheCodeUsesIsEmbedded()
         {
-            var source = Path.Combine(Repository.Root, "002_EvdaRen", "src");
+            var source = Path.Combine(Repository.Root, "EvdaRen", "src");
             var names = Directory.EnumerateFiles(source, "*.*", SearchOption.AllDirectories)
                 .Where(f => f.EndsWith(".cs") || f.EndsWith(".xaml"))
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"EvdaRen\.Assets\.[\w.]+\.(png|svg)").Select(m => m.Value))
@@ -40,7 +40,7 @@ namespace EvdaRen.Tests
             get
             {
                 var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(dir.FullName, "002_EvdaRen"))) dir = dir.Parent;
+                while (!Directory.Exists(Path.Combine(dir.FullName, "EvdaRen"))) dir = dir.Parent;
                 return dir.FullName;
             }
         }

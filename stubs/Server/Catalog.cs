@@ -1,5 +1,5 @@
 // Stand-in for the betting site: its catalogue, read from data.json, and the JSON shapes of
-// events, outcomes and search rows. Written from the app's callers in 002_EvdaRen/src and API.md.
+// events, outcomes and search rows. Written from the app's callers in EvdaRen/src and API.md.
 using System.Text.Json.Nodes;
 
 record Coef(Event Ev, int Group, string GroupName, string Id, string Short, string Name, double Rate)

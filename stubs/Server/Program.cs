@@ -1,5 +1,5 @@
 // Stand-in for the betting site: one HTTPS process on 127.0.0.1:443 answering the API host,
-// the app updater host, the search host and the support page, as the app's callers in 002_EvdaRen/src
+// the app updater host, the search host and the support page, as the app's callers in EvdaRen/src
 // and /work/shared/API.md describe them. setup.sh makes the certificate it loads.
 using System.Globalization;
 using System.Net;

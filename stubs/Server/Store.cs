@@ -1,6 +1,6 @@
 // Stand-in for the betting site: the state it keeps in memory for the process's lifetime
 // (users, cookie sessions, balances, carts, bets, payments, withdrawals, slot sessions) and the rules
-// that change it. Written from the app's callers in 002_EvdaRen/src and API.md.
+// that change it. Written from the app's callers in EvdaRen/src and API.md.
 using System.Security.Cryptography;
 
 class Payment { public int Id; public double Value; public DateTime At; }
