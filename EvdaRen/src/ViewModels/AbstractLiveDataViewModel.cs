@@ -20,7 +20,9 @@ namespace EvdaRen.ViewModels {
 
 		public AbstractLiveDataViewModel() {
 			Url = string.Format(WebSettings.DordanexBetsSystemUrls.LIVE_URL, Application.Current.Properties["Language"]);
-			UpdateSourceCommand?.Execute(null);
+			// Started after construction: a response that is already there would otherwise show the
+			// collection before the derived constructor has set what it filters by.
+			Device.BeginInvokeOnMainThread(() => UpdateSourceCommand?.Execute(null));
 		}
 		
 		private List<T> collection;
